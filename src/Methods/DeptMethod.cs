@@ -253,14 +253,14 @@ namespace GarveVik.Biz.SysManage.Methods
                 // depends on how QueryScalar treats an empty query.
                 switch (DataBaseVar.GlobalDataBaseType)
                 {
-                    case DataBaseType.SYBASE:
+                    case DataBaseType.SybaseAdaptiveServerEnterprise:
                         break;
-                    case DataBaseType.SQLSEVER:
+                    case DataBaseType.MicrosoftSQLServer:
                         sql = string.Format(@"SELECT TOP 1 a.PersonID
                                   FROM SYS_PERSON a
                                   WHERE a.DEPTID = {0:F0}", deptid);
                         break;
-                    case DataBaseType.ORACLE:
+                    case DataBaseType.Oracle:
                         sql = string.Format(@"SELECT a.PERSONID
                                   FROM SYS_PERSON a
                                   WHERE a.DEPTID = {0:F0} 

@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 
 using GarveVik.Base.DbLink;
-using GarveVik.Base.Tools;
 using GarveVik.Base.Enumerate;
 using GarveVik.Data.SysManage;
 using System.Data;
@@ -101,7 +100,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
             switch (dialogmanner)
             {
-                case DialogManner.INSERT:
+                case DialogManner.NewDialog:
                     // The new PostID is taken only after the duplicate check, so a rejected
                     // priority does not use up an id.
                     try { drFunRole.PostID = IdCodeManager.GetId("Sys_FlowFunctionRole_New", "PostID"); }
@@ -111,7 +110,7 @@ namespace GarveVik.Biz.SysManage.Methods
                     drFunRole.FinUnitID = UnitMethod.FindFinaUnitInfoByUnitId((decimal)drFunRole.FinUnitID).UnitID;
 
                     break;
-                case DialogManner.UPDATE:
+                case DialogManner.EditDialog:
                     // Every post above the old priority moves up by one, across all functions and
                     // finance units. Example: beforePriLevel 3 turns priorities 4 and 5 into 5 and
                     // 6. A value of 0 or less skips the shift.

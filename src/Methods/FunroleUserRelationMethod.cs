@@ -31,7 +31,7 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 case GarveVik.Base.Enumerate.DialogManner.DirectSave:
                     break;
-                case GarveVik.Base.Enumerate.DialogManner.Add:
+                case GarveVik.Base.Enumerate.DialogManner.NewDialog:
                     DelByRoleid(roleid,userid);
                     break;
             }

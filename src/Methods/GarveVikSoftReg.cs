@@ -1,7 +1,6 @@
 using System;
 using GarveVik.Base.DbLink;
 using GarveVik.Data.SysManage;
-using GarveVik.Base.Logic;
 
 namespace GarveVik.Biz.SysManage.Methods
 {

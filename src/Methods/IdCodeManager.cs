@@ -1,6 +1,5 @@
 using System;
 using GarveVik.Base.DbLink;
-using GarveVik.Base.CommonTools;
 using GarveVik.Data.SysManage;
 
 namespace GarveVik.Biz.SysManage.Methods

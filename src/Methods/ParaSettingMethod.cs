@@ -60,11 +60,10 @@ namespace GarveVik.Biz.SysManage.Methods
            
             //  删除子系统选项
             strSQL = string.Format(
-"DELETE FROM Sys_ParaSetting WHERE UNITID='" + (drPara.UnitID ?? string.Empty).Replace("'", "''") + "' " +
+"DELETE FROM Sys_ParaSetting WHERE UNITID='" + drPara.UnitID.ToString() + "' " +
 " and SubSysName='资产管理'");
 
-            // Single quotes are doubled for the SQL literal, and a null unit id matches an empty
-            // UNITID.
+            // The unit id is a number and goes into the SQL literal as it is.
             bool state = dbtool.ExcuteCommand(strSQL);
             return state;
         }

@@ -3,7 +3,6 @@ using System.Globalization;
 using GarveVik.Base.DbLink;
 using System.Data;
 using GarveVik.Data.SysManage;
-using GarveVik.Base.Logic;
 
 namespace GarveVik.Biz.SysManage.Methods
 {
@@ -279,9 +278,9 @@ namespace GarveVik.Biz.SysManage.Methods
             DataBaseType DbType = DataBaseVar.GlobalDataBaseType;
             switch (DbType)
             {
-                case DataBaseType.Sybase:
+                case DataBaseType.SybaseAdaptiveServerEnterprise:
                     break;
-                case DataBaseType.SqlServer:
+                case DataBaseType.MicrosoftSQLServer:
                     break;
                 case DataBaseType.Oracle:
                     // Every '+' becomes Oracle's '||' concatenation operator, including a '+'
@@ -317,9 +316,9 @@ namespace GarveVik.Biz.SysManage.Methods
             string sqlcmd = string.Empty;
             switch (DataBaseVar.GlobalDataBaseType)
             {
-                case DataBaseType.Sybase:
+                case DataBaseType.SybaseAdaptiveServerEnterprise:
                     break;
-                case DataBaseType.SqlServer:
+                case DataBaseType.MicrosoftSQLServer:
                     // The union holds at most one row for the person as card holder and one as
                     // manager, so a count above 0 means the person is still referenced.
                     sqlcmd = string.Format(@"SELECT COUNT(*) FROM (

@@ -202,13 +202,13 @@ namespace GarveVik.Biz.SysManage.Methods
             //取当前所有单位的信息,并加上注册信息，用以判断是否已注册
             switch (DataBaseVar.GlobalDataBaseType)
             {
-                case DataBaseType.PDSQL:
+                case DataBaseType.MicrosoftSQLServer:
                     sqlText = string.Format(@"SELECT a.*,b.* {1} FROM Sys_Unit a
                               left join sys_reginfo b on a.unitname = b.uintname
                               WHERE a.ENABLE = 1 {0}
                               ORDER BY SEQUENCE", sqlstr, isTestSys ? ", case when  a.isleaf =1 and b.RegInfo is null then 0 else 1 end as isReg" : " , isReg = 0 ");
                     break;
-                case DataBaseType.PDOracle:
+                case DataBaseType.Oracle:
                     sqlText = string.Format(@"SELECT a.*,b.* {1} FROM Sys_Unit a
                               left join sys_reginfo b on a.unitname = b.uintname
                               WHERE a.ENABLE = 1 {0}
@@ -458,13 +458,13 @@ namespace GarveVik.Biz.SysManage.Methods
             string sqlText = string.Empty;
             switch (DataBaseVar.GlobalDataBaseType)
             {
-                case DataBaseType.PDSQL:
+                case DataBaseType.MicrosoftSQLServer:
                     sqlText = string.Format(@"SELECT TOP 1 a.DEPTID
                                   FROM SYS_DEPT a
                                   WHERE a.UNITID = {0:F0} 
                                         AND a.ENABLE = 1", unitid);
                     break;
-                case DataBaseType.PDOracle:
+                case DataBaseType.Oracle:
                     sqlText = string.Format(@"SELECT a.DEPTID
                                   FROM SYS_DEPT a
                                   WHERE a.UNITID = {0:F0} 
@@ -572,10 +572,10 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 switch (DataBaseVar.GlobalDataBaseType)
                 {
-                    case DataBaseType.PDSQL:                        
+                    case DataBaseType.MicrosoftSQLServer:                        
                         unitWhere = "JOIN sys_unit cu ON su.unitsyscode LIKE cu.UNITSYSCODE + '%' and cu.unitid = " + ToSqlNumber(unitid);
                         break;
-                    case DataBaseType.PDOracle:
+                    case DataBaseType.Oracle:
                         unitWhere = "JOIN sys_unit cu ON su.unitsyscode LIKE cu.UNITSYSCODE || '%' and cu.unitid = " + ToSqlNumber(unitid);
                         break;
                 }
@@ -596,7 +596,7 @@ namespace GarveVik.Biz.SysManage.Methods
             string sqlText = string.Empty;
             switch (DataBaseVar.GlobalDataBaseType)
             {
-                case DataBaseType.PDSQL:
+                case DataBaseType.MicrosoftSQLServer:
                     sqlText = string.Format(@"SELECT su.*,d.left01,d.unittype,c.* {3}
                                        FROM sys_unit su {0}  
                                        left join sys_reginfo c on su.unitname = c.uintname
@@ -613,7 +613,7 @@ namespace GarveVik.Biz.SysManage.Methods
                                                           ) 
                                              {2}", unitWhere, EscapeSqlValue(userid), keyWhere, isTestSys ? " ,isReg = 0" : ",case when su.isleaf =1 and c.RegInfo is null then 0 else 1 end as isReg");
                     break;
-                case DataBaseType.PDOracle:
+                case DataBaseType.Oracle:
                     sqlText = string.Format(@"SELECT su.*,d.left01,d.unittype,c.* {3}
                                        FROM sys_unit su {0}  
                                        left join sys_reginfo c on su.unitname = c.uintname
@@ -743,7 +743,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
             switch (DataBaseVar.GlobalDataBaseType)
             {
-                case DataBaseType.PDOracle:
+                case DataBaseType.Oracle:
                     sqlText = sqlText.Replace("+", "||");
                     break;
             }
@@ -947,13 +947,13 @@ namespace GarveVik.Biz.SysManage.Methods
                                             aliasArr[m] = "table" + m.ToString();
                                             switch (DataBaseVar.GlobalDataBaseType)
                                             {
-                                                case DataBaseType.PDSQL:
+                                                case DataBaseType.MicrosoftSQLServer:
                                                     sqlTextArr[m] = string.Format(@"select top 1 unitid from sys_unit a
                                                         join ast_unit b on a.unitid = b.astunitid and b.enable = 1
                                                         where a.unitsyscode like'{0}%' and b.left01 = '二级单位'
                                                         and a.enable = 1 and a.isleaf = 1 and a.unitlevel = 3", levelUnit[m]);
                                                     break;
-                                                case DataBaseType.PDOracle:
+                                                case DataBaseType.Oracle:
                                                     sqlTextArr[m] = string.Format(@"select unitid from sys_unit a
                                                         join ast_unit b on a.unitid = b.astunitid 
                                                         where a.unitsyscode like'{0}%' and b.left01 = '二级单位'
