@@ -245,7 +245,16 @@ namespace GarveVik.Base.DbLink
         {
             if (transaction != null)
             {
-                return work();
+                try
+                {
+                    return work();
+                }
+                catch (MySqlException)
+                {
+                    // A database error ends the transaction, so that no locks outlive the failed work.
+                    EndTransaction(false);
+                    throw;
+                }
             }
             connection = new MySqlConnection(connectionString);
             try
