@@ -58,11 +58,13 @@ namespace GarveVik.Biz.SysManage.SysMethod
         public static Boolean WriteSysPara(string subSystemName, string paraName, int unitid, string ParaValue)
         {
             IDbOperator dbOp = DataBaseVar.GetGlobalDbOperator();
-            Sys_ParaSetting sps = new Sys_ParaSetting();
+            Sys_ParaSetting sps = dbOp.Read<Sys_ParaSetting>("Sys_ParaSetting",
+                "select * from Sys_ParaSetting where SubSysName = @p0 and ParaName = @p1 and UnitID = @p2",
+                new object[] { subSystemName, paraName, unitid });
 
-            // The lookup runs on a freshly created, empty dataset, so it finds no row and a new
-            // row is always added.
-            Sys_ParaSetting.Sys_ParaSettingRow spsr = sps._Sys_ParaSetting.FindBySubSysNameParaNameUnitID(subSystemName, paraName, new decimal(-99));
+            // The lookup runs on the stored row of this key, if there is one, so a second write
+            // updates it; otherwise a new row is added.
+            Sys_ParaSetting.Sys_ParaSettingRow spsr = sps._Sys_ParaSetting.FindBySubSysNameParaNameUnitID(subSystemName, paraName, unitid);
             if (spsr == null)
             {
                 spsr = sps._Sys_ParaSetting.NewSys_ParaSettingRow();
