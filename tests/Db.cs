@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Linq;
 using GarveVik.Base.DbLink;
 using MySqlConnector;
 using Xunit;
@@ -47,6 +49,18 @@ namespace GarveVik.Biz.SysManage.Tests
             {
                 foreach (string sql in sqls) new MySqlCommand(sql, connection).ExecuteNonQuery();
             }
+        }
+
+        /// <summary>A column's values as text, in row order.</summary>
+        protected static string[] Values(DataTable table, string column)
+        {
+            return table.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[column])).ToArray();
+        }
+
+        /// <summary>A column's values as text, sorted.</summary>
+        protected static string[] Sorted(DataTable table, string column)
+        {
+            return Values(table, column).OrderBy(v => v, StringComparer.Ordinal).ToArray();
         }
 
         protected static string Scalar(string sql)

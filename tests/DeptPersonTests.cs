@@ -25,15 +25,10 @@ namespace GarveVik.Biz.SysManage.Tests
                 "INSERT INTO ast_cardmain (CardID, PersonID, ManagerID) VALUES (1, 100, NULL)");
         }
 
-        private static string[] Values(DataTable table, string column)
-        {
-            return table.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[column])).ToArray();
-        }
-
         [Fact]
         public void DepartmentReads()
         {
-            Assert.Equal(new[] { "10", "12", "11", "13" }, Values(UnitSorted(DeptMethod.GetDeptByUnitID(1).Tables[0]), "DeptID"));
+            Assert.Equal(new[] { "10", "12", "11", "13" }, Values(BySequence(DeptMethod.GetDeptByUnitID(1).Tables[0]), "DeptID"));
             Assert.Equal(new[] { "10", "12" }, Values(DeptMethod.GetDeptSlefAndChildren(10).Tables[0], "DeptID"));
             Assert.Equal(new[] { "10", "11", "13" }, Values(DeptMethod.GetDeptChildren(1, -99).Tables[0], "DeptID"));
             Assert.Equal(new[] { "12" }, Values(DeptMethod.GetDeptChildren(1, 10).Tables[0], "DeptID"));
@@ -50,7 +45,7 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal("Finance", DeptMethod.GetDeptName(11));
         }
 
-        private static DataTable UnitSorted(DataTable table)
+        private static DataTable BySequence(DataTable table)
         {
             // Departments of equal sequence come in either order; the sequence order itself is what counts.
             DataView view = table.DefaultView;
@@ -86,7 +81,7 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.True(DeptMethod.DeleteDept(12));
             Assert.True(DeptMethod.DeleteDept(13));
             DataSet deleted = DeptMethod.GetDelDept(1);
-            Assert.Equal(new[] { "12", "13" }, Values(deleted.Tables[0], "DeptID").OrderBy(s => s));
+            Assert.Equal(new[] { "12", "13" }, Sorted(deleted.Tables[0], "DeptID"));
             Assert.Equal("1", Convert.ToString(deleted.Tables[0].Select("DeptID = 13")[0]["isDel"]));
 
             Assert.True(DeptMethod.RestoreDept("12"));

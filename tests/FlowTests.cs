@@ -24,16 +24,11 @@ namespace GarveVik.Biz.SysManage.Tests
                 + "(1, 1, 2, 'dept', '', '(', '=', 'Finance', ''), (2, 1, 2, 'amount', 'and', '', '>', '100', ')'), (3, 1, 3, 'amount', '', '', '<=', '100', '')");
         }
 
-        private static string[] Values(DataTable table, string column)
-        {
-            return table.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[column])).OrderBy(s => s).ToArray();
-        }
-
         [Fact]
         public void FlowReads()
         {
             int total = 0;
-            Assert.Equal(new[] { "1", "2" }, Values(FlowMethod.GetFlowByUnitID("1", 0, 10, ref total).Tables[0], "FlowId"));
+            Assert.Equal(new[] { "1", "2" }, Sorted(FlowMethod.GetFlowByUnitID("1", 0, 10, ref total).Tables[0], "FlowId"));
             Assert.Equal(2, total);
             Assert.Equal("Education", FlowMethod.GetFlowByUnitID("2", 0, 10, ref total)._Sys_Flow[0]["UNITNAME"]);
             Assert.Throws<Exception>(() => FlowMethod.GetFlowByUnitID("", 0, 10, ref total));
@@ -90,7 +85,7 @@ namespace GarveVik.Biz.SysManage.Tests
             edit._Sys_Flow[0]["FlowName"] = "Renamed";
             Assert.True(FlowMethod.SaveFlow(edit._Sys_Flow[0], oneNode._Sys_FlowNode, new Sys_FlowArrow()._Sys_FlowArrow, new Sys_FlowCondition()._Sys_FlowCondition));
             Assert.Equal("Renamed", Scalar("SELECT FlowName FROM sys_flow WHERE FlowId = " + flowId));
-            Assert.Equal(new[] { "Only" }, Values(FlowMethod.GetFlownodeForEdit(flowId.ToString()).Tables[0], "NodeName"));
+            Assert.Equal(new[] { "Only" }, Sorted(FlowMethod.GetFlownodeForEdit(flowId.ToString()).Tables[0], "NodeName"));
         }
 
         [Fact]

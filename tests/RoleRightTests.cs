@@ -19,11 +19,6 @@ namespace GarveVik.Biz.SysManage.Tests
                 "INSERT INTO sys_roleuserrelation VALUES ('clerk', 'zhang')");
         }
 
-        private static string[] Column(DataTable table, string column)
-        {
-            return table.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[column])).OrderBy(v => v).ToArray();
-        }
-
         [Fact]
         public void RolesAreAddedEditedListedAndDeleted()
         {
@@ -46,7 +41,7 @@ namespace GarveVik.Biz.SysManage.Tests
             DataSet page = RoleMethod.GetRole(0, 1, ref total, "1");
             Assert.Single(page.Tables[0].Rows);
             Assert.Equal(2, total);
-            Assert.Equal(new[] { "auditor", "clerk", "viewer" }, Column(RoleMethod.GetRole(0, 10, ref total, null).Tables[0], "RoleID"));
+            Assert.Equal(new[] { "auditor", "clerk", "viewer" }, Sorted(RoleMethod.GetRole(0, 10, ref total, null).Tables[0], "RoleID"));
             Assert.Equal("clerk", RoleMethod.GetRoleByUserID("zhang")._Sys_Role[0].RoleID);
 
             Assert.True(RoleMethod.DelRole("auditor"));
@@ -65,12 +60,12 @@ namespace GarveVik.Biz.SysManage.Tests
             functions._Sys_RoleFunctionUnitRelation.Rows.Add("clerk", 1, "Ast_01");
             Assert.True(RightMethod.SaveRoleRight(units, functions, "clerk", "1"));
 
-            Assert.Equal(new[] { "1", "2" }, Column(RightMethod.GetRoleUnit("clerk", null).Tables[0], "UnitID"));
-            Assert.Equal(new[] { "Ast_01" }, Column(RightMethod.GetRoleFunction("clerk", "1").Tables[0], "FunctionName"));
-            Assert.Equal(new[] { "Ast_01", "Kept_Fn" }, Column(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
+            Assert.Equal(new[] { "1", "2" }, Sorted(RightMethod.GetRoleUnit("clerk", null).Tables[0], "UnitID"));
+            Assert.Equal(new[] { "Ast_01" }, Sorted(RightMethod.GetRoleFunction("clerk", "1").Tables[0], "FunctionName"));
+            Assert.Equal(new[] { "Ast_01", "Kept_Fn" }, Sorted(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
 
             Assert.True(RightMethod.DelRoleFun("clerk", "1"));
-            Assert.Equal(new[] { "Kept_Fn" }, Column(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
+            Assert.Equal(new[] { "Kept_Fn" }, Sorted(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
             Assert.True(RightMethod.DelRoleUnit("clerk"));
             Assert.Empty(RightMethod.GetRoleUnit("clerk", null)._Sys_RoleUnitRelation.Rows);
         }
@@ -87,12 +82,12 @@ namespace GarveVik.Biz.SysManage.Tests
             functions._Sys_UserFunctionUnitRelation.Rows.Add("zhang", 2, "Ast_02");
             Assert.True(RightMethod.SaveUserRight(units, functions, "zhang", "2"));
 
-            Assert.Equal(new[] { "2" }, Column(RightMethod.GetUserUnit("zhang", null).Tables[0], "UnitID"));
-            Assert.Equal(new[] { "Ast_01", "Ast_02" }, Column(RightMethod.GetUserFuction("zhang", "2").Tables[0], "FunctionName"));
+            Assert.Equal(new[] { "2" }, Sorted(RightMethod.GetUserUnit("zhang", null).Tables[0], "UnitID"));
+            Assert.Equal(new[] { "Ast_01", "Ast_02" }, Sorted(RightMethod.GetUserFuction("zhang", "2").Tables[0], "FunctionName"));
             Assert.Equal(3, RightMethod.GetUserFuction("zhang", null)._Sys_UserFunctionUnitRelation.Rows.Count);
 
             Assert.True(RightMethod.DelUserFun("zhang", "2"));
-            Assert.Equal(new[] { "Kept_Fn" }, Column(RightMethod.GetUserFuction("zhang", null).Tables[0], "FunctionName"));
+            Assert.Equal(new[] { "Kept_Fn" }, Sorted(RightMethod.GetUserFuction("zhang", null).Tables[0], "FunctionName"));
             Assert.True(RightMethod.DelUserUnit("zhang"));
             Assert.Empty(RightMethod.GetUserUnit("zhang", null)._Sys_UserUnitRelation.Rows);
         }
@@ -104,9 +99,9 @@ namespace GarveVik.Biz.SysManage.Tests
                 "INSERT INTO sys_roleunitrelation VALUES ('clerk', 1), ('clerk', 3)",
                 "INSERT INTO sys_userfunctionunitrelation VALUES ('zhang', 3, 'Own_Fn'), ('zhang', 1, 'Elsewhere_Fn')",
                 "INSERT INTO sys_rolefunctionunitrelation VALUES ('clerk', 1, 'Role_Fn')");
-            Assert.Equal(new[] { "1", "3" }, Column(RightMethod.GetUserJointUnit("zhang").Tables[0], "unitid"));
+            Assert.Equal(new[] { "1", "3" }, Sorted(RightMethod.GetUserJointUnit("zhang").Tables[0], "unitid"));
             Assert.Throws<Exception>(() => RightMethod.GetUserJointUnit(""));
-            Assert.Equal(new[] { "Own_Fn", "Role_Fn" }, Column(RightMethod.GetUserJointFunction("zhang", "3").Tables[0], "functionname"));
+            Assert.Equal(new[] { "Own_Fn", "Role_Fn" }, Sorted(RightMethod.GetUserJointFunction("zhang", "3").Tables[0], "functionname"));
         }
 
         [Fact]
@@ -119,16 +114,16 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.True(FunroleUserRelationMethod.SaveFunroleUserRelation(DialogManner.NewDialog, members, "zhang", "5"));
             Assert.Throws<Exception>(() => FunroleUserRelationMethod.SaveFunroleUserRelation(DialogManner.NewDialog, new Sys_FunroleUserRelation(), "zhang", "5"));
 
-            Assert.Equal(new[] { "li", "zhang" }, Column(FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, null).Tables[0], "UserID"));
+            Assert.Equal(new[] { "li", "zhang" }, Sorted(FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, null).Tables[0], "UserID"));
             Sys_FunroleUserRelation inUnit = FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, "1");
-            Assert.Equal(new[] { "zhang" }, Column(inUnit.Tables[0], "UserID"));
+            Assert.Equal(new[] { "zhang" }, Sorted(inUnit.Tables[0], "UserID"));
             Assert.Equal("Branch", inUnit._Sys_FunroleUserRelation[0]["unitname"]);
 
             Exec("INSERT INTO sys_funroleuserrelation VALUES ('6', '10')");
-            Assert.Equal(new[] { "11" }, Column(FunroleUserRelationMethod.GetPerson("6", "2", "5").Tables[0], "personid"));
+            Assert.Equal(new[] { "11" }, Sorted(FunroleUserRelationMethod.GetPerson("6", "2", "5").Tables[0], "personid"));
 
             Assert.True(FunroleUserRelationMethod.DelByRoleid("5", "zhang"));
-            Assert.Equal(new[] { "li" }, Column(FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, null).Tables[0], "UserID"));
+            Assert.Equal(new[] { "li" }, Sorted(FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, null).Tables[0], "UserID"));
         }
     }
 }
