@@ -15,10 +15,7 @@ class Program
             ?? "Server=127.0.0.1;Port=3307;Database=sysmanage;User ID=root";
 
         Sys_Unit unit = new Sys_Unit();
-        Sys_Unit.Sys_UnitRow unitRow = (Sys_Unit.Sys_UnitRow)unit._Sys_Unit.NewRow();
-        unitRow["UnitID"] = 1; unitRow["UnitName"] = "Head office"; unitRow["UnitSysCode"] = "001";
-        unitRow["UnitLevel"] = 1; unitRow["IsLeaf"] = 1; unitRow["Enable"] = 1;
-        unit._Sys_Unit.Rows.Add(unitRow);
+        unit._Sys_Unit.Rows.Add(1, "Head office", "001", 0, 1, 1, 1, null, null, 1);
         DataBaseVar.GetGlobalDbOperator().Update(unit);
 
         Sys_Role role = new Sys_Role();
