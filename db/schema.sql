@@ -79,7 +79,8 @@ CREATE TABLE ast_changemain (ChangeID DECIMAL(18,0) NOT NULL PRIMARY KEY, OldDep
   OldPersonID DECIMAL(18,0), NewPersonID DECIMAL(18,0), Enable INT NOT NULL DEFAULT 1);
 
 -- Audits: the first three kinds by flow node, the _new kinds by post
-CREATE TABLE ast_cfgaudit (AuditID DECIMAL(18,0) NOT NULL PRIMARY KEY, ApplyUnitID DECIMAL(18,0), MakerDate DATETIME);
+-- MakerDate holds yyyyMMdd text: GetWaitAuditNum compares it with today's date in that form.
+CREATE TABLE ast_cfgaudit (AuditID DECIMAL(18,0) NOT NULL PRIMARY KEY, ApplyUnitID DECIMAL(18,0), MakerDate CHAR(8));
 CREATE TABLE ast_cfgauditdetail (AuditID DECIMAL(18,0) NOT NULL, CurNodeID DECIMAL(18,0) NOT NULL, IsAudit INT NOT NULL DEFAULT 0,
   PRIMARY KEY (AuditID, CurNodeID));
 CREATE TABLE ast_leaseaudit LIKE ast_cfgaudit;

@@ -22,7 +22,7 @@ if ! mariadb-admin --protocol=tcp -h 127.0.0.1 -P "$port" -u root ping >/dev/nul
     fi
     nohup /usr/sbin/mariadbd --no-defaults --datadir="$data" --user=root --port="$port" \
         --bind-address=127.0.0.1 --socket="$data/mariadb.sock" --pid-file="$data/mariadb.pid" \
-        --sql-mode=MSSQL --lower-case-table-names=1 --character-set-server=utf8mb4 \
+        --sql-mode=MSSQL,NO_BACKSLASH_ESCAPES --lower-case-table-names=1 --character-set-server=utf8mb4 \
         --collation-server=utf8mb4_general_ci --skip-log-bin >"$data/server.log" 2>&1 &
     for _ in $(seq 1 60); do
         mariadb-admin --protocol=tcp -h 127.0.0.1 -P "$port" -u root ping >/dev/null 2>&1 && break

@@ -140,7 +140,8 @@ namespace GarveVik.Biz.SysManage.Tests
         public void PendingAuditCounts()
         {
             Exec("INSERT INTO sys_userfunctionunitrelation VALUES ('zhang', 3, '5'), ('zhang', 3, 'Ast_71_DeployFlow')",
-                "INSERT INTO ast_cfgaudit VALUES (1, 3, '2020-01-01'), (2, 3, '2020-01-02'), (3, 3, '2020-01-03'), (4, 3, '2999-01-01'), (5, 5, '2020-01-01')",
+                "INSERT INTO ast_cfgaudit VALUES (1, 3, '20200101'), (2, 3, '" + DateTime.Now.ToString("yyyyMMdd") + "'), (3, 3, '20200103'), "
+                + "(4, 3, '29990101'), (5, 5, '20200101')",
                 "INSERT INTO ast_cfgauditdetail VALUES (1, 2, 0), (2, 2, 0), (3, 2, 1), (4, 2, 0), (5, 2, 0)");
             Assert.Equal(new[] { 2, 0, 0 }, FlowMethod.GetWaitAuditNum("zhang", "3"));
             Assert.Equal(new[] { 0, 0, 0 }, FlowMethod.GetWaitAuditNum("li", "3"));

@@ -61,6 +61,9 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal("2024", SysShared.ReadSysPara("资产管理", "Year", 5));
             Assert.Equal("2026", SysShared.ReadSysPara("资产管理", "Year"));
             Assert.Equal("", SysShared.ReadSysPara("资产管理", "Missing"));
+            Assert.True(SysShared.WriteSysPara("系统管理", @"Dir\Scan", 8, "off"));
+            Assert.True(SysShared.WriteSysPara("系统管理", @"Dir\Scan", 8, "on"));
+            Assert.Equal("on", SysShared.ReadSysPara("系统管理", @"Dir\Scan", 8));
         }
 
         private static Sys_Desktop Icons(string user, decimal unit, params string[] types)

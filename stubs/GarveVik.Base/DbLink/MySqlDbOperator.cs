@@ -1,5 +1,6 @@
 // Stand-in for the maker's database operator: IDbOperator over MariaDB (in place of SQL Server) through
-// MySqlConnector. Each operator has its own connection; T-SQL forms MariaDB lacks go through TSqlRewriter.
+// MySqlConnector, with NoBackslashEscapes. Each operator has its own connection; T-SQL forms MariaDB
+// lacks go through TSqlRewriter.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,7 +22,9 @@ namespace GarveVik.Base.DbLink
 
         public MySqlDbOperator(string connectionString)
         {
-            this.connectionString = connectionString;
+            // SQL Server keeps a backslash in quoted text as it is; the server runs with
+            // NO_BACKSLASH_ESCAPES, and the client must not double the backslash of a parameter.
+            this.connectionString = new MySqlConnectionStringBuilder(connectionString) { NoBackslashEscapes = true }.ConnectionString;
         }
 
         public void BeginTransaction()
