@@ -63,6 +63,26 @@ namespace GarveVik.Biz.SysManage.Tests
             return Values(table, column).OrderBy(v => v, StringComparer.Ordinal).ToArray();
         }
 
+        /// <summary>Runs a save while every insert into the table fails; gives what the save threw.</summary>
+        protected static Exception FailingInserts(string table, Action save)
+        {
+            Exec("CREATE TRIGGER fail_insert BEFORE INSERT ON " + table + " FOR EACH ROW SIGNAL SQLSTATE '45000'");
+            try
+            {
+                return Record.Exception(save);
+            }
+            finally
+            {
+                Exec("DROP TRIGGER fail_insert");
+            }
+        }
+
+        /// <summary>No connection is left inside a transaction.</summary>
+        protected static void AssertNoOpenTransaction()
+        {
+            Assert.Equal("0", Scalar("SELECT COUNT(*) FROM information_schema.INNODB_TRX"));
+        }
+
         protected static string Scalar(string sql)
         {
             using (MySqlConnection connection = Open())

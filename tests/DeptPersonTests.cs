@@ -111,6 +111,10 @@ namespace GarveVik.Biz.SysManage.Tests
             info = PersonMethod.GetPersonInfo("1", null, "Zh", 0, 10, out total).Tables[0];
             Assert.Equal(new[] { "100" }, Values(info, "PersonID"));
             Assert.Equal(1, total);
+            info = PersonMethod.GetPersonInfo(null, "10", 0, 10, out total).Tables[0];
+            Assert.Equal(new[] { "1" }, Values(info, "astnum"));
+            Assert.Equal(1, total);
+            Assert.Equal(new[] { "100" }, Values(PersonMethod.GetPersonInfo("", "10", "Zh", 0, 10, out total).Tables[0], "PersonID"));
 
             Assert.Equal("Zhang", PersonMethod.GetPerson("100")._Sys_Person[0]["PersonName"]);
             Assert.Throws<Exception>(() => PersonMethod.GetPerson("99"));
@@ -152,6 +156,9 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal(new[] { "101", "100" }, Values(deleted, "PersonID"));
             Assert.Equal(new[] { "1", "0" }, Values(deleted, "isdel"));
             Assert.Throws<Exception>(() => PersonMethod.GetDelPerson("", null));
+            Assert.Throws<ArgumentException>(() => PersonMethod.RestorePerson("100,"));
+            Assert.Throws<ArgumentException>(() => PersonMethod.ThoroughDeletePerson("101,"));
+            AssertNoOpenTransaction();
             Assert.True(PersonMethod.RestorePerson("100"));
             Assert.Equal("1", Scalar("SELECT Enable FROM sys_person WHERE PersonID = 100"));
             Assert.True(PersonMethod.ThoroughDeletePerson("101"));

@@ -64,6 +64,15 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal(new[] { "Ast_01" }, Sorted(RightMethod.GetRoleFunction("clerk", "1").Tables[0], "FunctionName"));
             Assert.Equal(new[] { "Ast_01", "Kept_Fn" }, Sorted(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
 
+            units = new Sys_RoleUnitRelation();
+            units._Sys_RoleUnitRelation.Rows.Add("clerk", 3);
+            functions = new Sys_RoleFunctionUnitRelation();
+            functions._Sys_RoleFunctionUnitRelation.Rows.Add("clerk", 1, "Ast_02");
+            Assert.NotNull(FailingInserts("sys_roleunitrelation", () => RightMethod.SaveRoleRight(units, null, "clerk", "1")));
+            Assert.NotNull(FailingInserts("sys_rolefunctionunitrelation", () => RightMethod.SaveRoleRight(null, functions, "clerk", "1")));
+            Assert.Equal(new[] { "1", "2" }, Sorted(RightMethod.GetRoleUnit("clerk", null).Tables[0], "UnitID"));
+            Assert.Equal(new[] { "Ast_01", "Kept_Fn" }, Sorted(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
+
             Assert.True(RightMethod.DelRoleFun("clerk", "1"));
             Assert.Equal(new[] { "Kept_Fn" }, Sorted(RightMethod.GetRoleFunction("clerk", null).Tables[0], "FunctionName"));
             Assert.True(RightMethod.DelRoleUnit("clerk"));
@@ -84,6 +93,15 @@ namespace GarveVik.Biz.SysManage.Tests
 
             Assert.Equal(new[] { "2" }, Sorted(RightMethod.GetUserUnit("zhang", null).Tables[0], "UnitID"));
             Assert.Equal(new[] { "Ast_01", "Ast_02" }, Sorted(RightMethod.GetUserFuction("zhang", "2").Tables[0], "FunctionName"));
+            Assert.Equal(3, RightMethod.GetUserFuction("zhang", null)._Sys_UserFunctionUnitRelation.Rows.Count);
+
+            units = new Sys_UserUnitRelation();
+            units._Sys_UserUnitRelation.Rows.Add("zhang", 3);
+            functions = new Sys_UserFunctionUnitRelation();
+            functions._Sys_UserFunctionUnitRelation.Rows.Add("zhang", 2, "Ast_03");
+            Assert.NotNull(FailingInserts("sys_userunitrelation", () => RightMethod.SaveUserRight(units, null, "zhang", "2")));
+            Assert.NotNull(FailingInserts("sys_userfunctionunitrelation", () => RightMethod.SaveUserRight(null, functions, "zhang", "2")));
+            Assert.Equal(new[] { "2" }, Sorted(RightMethod.GetUserUnit("zhang", null).Tables[0], "UnitID"));
             Assert.Equal(3, RightMethod.GetUserFuction("zhang", null)._Sys_UserFunctionUnitRelation.Rows.Count);
 
             Assert.True(RightMethod.DelUserFun("zhang", "2"));
@@ -113,6 +131,9 @@ namespace GarveVik.Biz.SysManage.Tests
             members._Sys_FunroleUserRelation.Rows.Add("5", "zhang");
             Assert.True(FunroleUserRelationMethod.SaveFunroleUserRelation(DialogManner.NewDialog, members, "zhang", "5"));
             Assert.Throws<Exception>(() => FunroleUserRelationMethod.SaveFunroleUserRelation(DialogManner.NewDialog, new Sys_FunroleUserRelation(), "zhang", "5"));
+            members = new Sys_FunroleUserRelation();
+            members._Sys_FunroleUserRelation.Rows.Add("5", "zhang");
+            Assert.NotNull(FailingInserts("sys_funroleuserrelation", () => FunroleUserRelationMethod.SaveFunroleUserRelation(DialogManner.NewDialog, members, "zhang", "5")));
 
             Assert.Equal(new[] { "li", "zhang" }, Sorted(FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, null).Tables[0], "UserID"));
             Sys_FunroleUserRelation inUnit = FunroleUserRelationMethod.GetFunroleUserRelationByRoleid("5", null, "1");

@@ -128,6 +128,8 @@ namespace GarveVik.Biz.SysManage.Tests
             Sys_Unit units = UnitMethod.GetUserJointUnitInfo("zhang", null, "Hosp", null, true, "0", "10", ref total);
             Assert.Equal(new decimal[] { 4 }, Ids(units.Tables[0]));
             Assert.Equal(1, total);
+            UnitMethod.GetUserJointUnitInfo("zhang", null, null, null, true, "0", "10", ref total);
+            Assert.Equal(3, total);
             string unitIDs = "";
             units = UnitMethod.GetUnitAndChildRightByUser("zhang", "2", ref unitIDs, true, "0", "10", ref total);
             Assert.Equal("3,4,", string.Join(",", unitIDs.TrimEnd(',').Split(',').OrderBy(s => s)) + ",");

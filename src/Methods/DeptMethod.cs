@@ -55,8 +55,12 @@ namespace GarveVik.Biz.SysManage.Methods
                   FROM Sys_Dept 
                   WHERE ENABLE = 1 AND DEPTID = {0:F0}", deptid);
             // The prefix is taken from the department's own DeptSysCode. A disabled or missing
-            // deptid leaves tmpDept unusable for the query below.
+            // deptid has neither itself nor children, so the empty set is returned.
             Sys_Dept.Sys_DeptRow tmpDept = dbhelper.DataRowRead<Sys_Dept, Sys_Dept.Sys_DeptRow>(dsDept._Sys_Dept.TableName, sql);
+            if (tmpDept == null)
+            {
+                return dsDept;
+            }
 
             // A child's system code starts with its parent's code, so the LIKE prefix returns the
             // department itself and all of its descendants. Example: code "001" matches "001",

@@ -27,15 +27,16 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 throw new Exception("不能保存空的数据行");
             }
+            // The old relation rows are deleted in the same transaction, so a failed update keeps them.
+            dataOp.BeginTransaction();
             switch (dialogmanner)
             {
                 case GarveVik.Base.Enumerate.DialogManner.DirectSave:
                     break;
                 case GarveVik.Base.Enumerate.DialogManner.NewDialog:
-                    DelByRoleid(roleid,userid);
+                    DelByRoleid(roleid,userid,dataOp);
                     break;
             }
-            dataOp.BeginTransaction();
             result = dataOp.Update<Data.SysManage.Sys_FunroleUserRelation>(dsFunroleUserRelation);
             dataOp.EndTransaction(result);
             return result;
@@ -45,10 +46,11 @@ namespace GarveVik.Biz.SysManage.Methods
         /// 根据传入的roleid删除人员关系
         /// </summary>
         /// <param name="roleid">角色Id</param>
+        /// <param name="dataOp">调用方的数据库操作对象(加入其事务),为空时自建</param>
         /// <returns></returns>
-        public static bool DelByRoleid(string roleid, string userid)
+        public static bool DelByRoleid(string roleid, string userid, IDbOperator dataOp = null)
         {
-            IDbOperator dataOp = DataBaseVar.GetGlobalDbOperator();
+            dataOp = dataOp ?? DataBaseVar.GetGlobalDbOperator();
             string strSql = string.Empty;
             strSql = "DELETE FROM Sys_FunroleUserRelation WHERE roleid = '" + EscapeSql(roleid) + "' and userid='"+EscapeSql(userid)+"'";
             bool result = dataOp.ExcuteCommand(strSql);

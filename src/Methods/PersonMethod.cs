@@ -117,7 +117,8 @@ namespace GarveVik.Biz.SysManage.Methods
             if (!string.IsNullOrEmpty(unitid))
             {
                 // unitid is replaced with its normalised literal because it is used twice: in the
-                // outer filter and in the {1} sub-query that counts cards.
+                // outer filter and in the {1} sub-query that counts cards. With no unit, that
+                // sub-query compares unitid with itself and so takes every unit.
                 unitid = ToNumericLiteral(unitid);
                 condition += "AND a.UNITID = " + unitid;
             }
@@ -141,7 +142,7 @@ namespace GarveVik.Biz.SysManage.Methods
 					on a.personid = d.personid
                   WHERE a.ENABLE = 1 {0} 
                   ORDER BY a.PERSONUSERCODE",
-                condition,unitid);
+                condition, string.IsNullOrEmpty(unitid) ? "unitid" : unitid);
 
             ds = dbOperator.Read(sqlcmd, startRec, recNum);
             // The total is counted on Sys_Person alone with the same filter, so it does not depend
@@ -167,7 +168,8 @@ namespace GarveVik.Biz.SysManage.Methods
             string condition = string.Empty;
             if (!string.IsNullOrEmpty(unitid))
             {
-                // The value is normalised here because it also fills the {1} sub-query below.
+                // The value is normalised here because it also fills the {1} sub-query below;
+                // with no unit, that sub-query compares unitid with itself.
                 unitid = ToNumericLiteral(unitid);
                 condition += "AND a.UNITID = " + unitid;
             }
@@ -195,7 +197,7 @@ namespace GarveVik.Biz.SysManage.Methods
 					on a.personid = d.personid
                   WHERE a.ENABLE = 1 {0} 
                   ORDER BY a.PERSONUSERCODE",
-                condition, unitid);
+                condition, string.IsNullOrEmpty(unitid) ? "unitid" : unitid);
 
             ds = dbOperator.Read(sqlcmd, startRec, recNum);
             sqlcmd = string.Format(@"select count(personid) from sys_person a where a.enable=1 {0}",
@@ -553,15 +555,23 @@ namespace GarveVik.Biz.SysManage.Methods
             string sqlcmd = "";
             bool result = true;
             // All purges share one transaction. Once a command fails, && skips the remaining
-            // commands and the transaction ends with false.
+            // commands and the transaction ends with false; a malformed id rolls it back.
             dbOperator.BeginTransaction();
             string[] aryPerson = personids.Split(',');
-            foreach (string personid in aryPerson)
+            try
             {
-                // This is a physical DELETE, unlike DeletePerson, and the row cannot be restored
-                // afterwards.
-                sqlcmd = string.Format(@"DELETE Sys_Person WHERE PERSONID ={0}", ToNumericLiteral(personid));
-                result = result && dbOperator.ExcuteCommand(sqlcmd);
+                foreach (string personid in aryPerson)
+                {
+                    // This is a physical DELETE, unlike DeletePerson, and the row cannot be restored
+                    // afterwards.
+                    sqlcmd = string.Format(@"DELETE Sys_Person WHERE PERSONID ={0}", ToNumericLiteral(personid));
+                    result = result && dbOperator.ExcuteCommand(sqlcmd);
+                }
+            }
+            catch
+            {
+                dbOperator.EndTransaction(false);
+                throw;
             }
             dbOperator.EndTransaction(result);
             #endregion
@@ -584,13 +594,21 @@ namespace GarveVik.Biz.SysManage.Methods
             string sqlcmd = "";
             bool result = true;
             // All restores share one transaction. After the first failure the remaining updates
-            // are skipped and none are kept.
+            // are skipped and none are kept; a malformed id rolls it back.
             dbOperator.BeginTransaction();
             string[] aryPerson = personids.Split(',');
-            foreach (string personid in aryPerson)
+            try
             {
-                sqlcmd = string.Format(@"UPDATE Sys_Person SET ENABLE = 1 WHERE PERSONID ={0}", ToNumericLiteral(personid));
-                result = result && dbOperator.ExcuteCommand(sqlcmd);
+                foreach (string personid in aryPerson)
+                {
+                    sqlcmd = string.Format(@"UPDATE Sys_Person SET ENABLE = 1 WHERE PERSONID ={0}", ToNumericLiteral(personid));
+                    result = result && dbOperator.ExcuteCommand(sqlcmd);
+                }
+            }
+            catch
+            {
+                dbOperator.EndTransaction(false);
+                throw;
             }
             dbOperator.EndTransaction(result);
             #endregion

@@ -7,7 +7,7 @@ namespace GarveVik.Biz.SysManage.Methods
 {
     /// <summary>
     /// Saves and reads unit scope and function rights for roles and users, and deletes them before
-    /// each save.
+    /// each save. A delete given the caller's operator joins that operator's transaction.
     /// </summary>
     public class RightMethod
     {
@@ -20,21 +20,24 @@ namespace GarveVik.Biz.SysManage.Methods
         {
             IDbOperator dbOp = DataBaseVar.GetGlobalDbOperator();
             bool bUpdateSuccess = false;
+            // False once the unit scope failed to save, so a later function save cannot report success.
+            bool bUnitSaved = true;
 
             #region 角色单位
             // An empty or null unit dataset leaves the role's stored unit scope as it is, since
             // nothing is deleted.
             if (dsRoleUnit != null && dsRoleUnit.Tables[0].Rows.Count > 0)
             {
-                // All unit rows of the role are deleted before the new set is written, so the
-                // saved set replaces the old one instead of merging with it.
-                if (DelRoleUnit(sRoleID))
+                // All unit rows of the role are deleted in the same transaction before the new set
+                // is written, so the saved set replaces the old one instead of merging with it.
+                dbOp.BeginTransaction();
+                if (DelRoleUnit(sRoleID, dbOp))
                 {
-                    dbOp.BeginTransaction();
                     bUpdateSuccess = dbOp.Update(dsRoleUnit);
-                    // The transaction commits only when the update succeeded.
-                    dbOp.EndTransaction(bUpdateSuccess);
                 }
+                // The transaction commits only when the update succeeded.
+                dbOp.EndTransaction(bUpdateSuccess);
+                bUnitSaved = bUpdateSuccess;
             }
             #endregion
             #region 角色权限
@@ -42,16 +45,16 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 // Only the function rows of this role in sUnitID are cleared, so rights held in
                 // other units stay.
-                if (DelRoleFun(sRoleID, sUnitID))
+                dbOp.BeginTransaction();
+                if (DelRoleFun(sRoleID, sUnitID, dbOp))
                 {
-                    dbOp.BeginTransaction();
-                    bUpdateSuccess = dbOp.Update(dsRoleFunction);
-                    dbOp.EndTransaction(bUpdateSuccess);
+                    bUpdateSuccess = dbOp.Update(dsRoleFunction) && bUnitSaved;
                 }
+                dbOp.EndTransaction(bUpdateSuccess);
             }
             #endregion
-            // Holds the result of the last update that ran. It is false when neither dataset had
-            // rows or when both deletes failed.
+            // True only when every save that ran succeeded. It is false when neither dataset had
+            // rows.
             return bUpdateSuccess;
         }
         /// <summary>
@@ -119,17 +122,20 @@ namespace GarveVik.Biz.SysManage.Methods
         {
             IDbOperator dbOp = DataBaseVar.GetGlobalDbOperator();
             bool bUpdateSuccess = false;
+            bool bUnitSaved = true;
 
             #region 用户单位
             if (dsUserUnit != null && dsUserUnit.Tables[0].Rows.Count > 0)
             {
-                // Clears every unit row of the user before the new set is written.
-                if (DelUserUnit(sUserID))
+                // Clears every unit row of the user, in the same transaction, before the new set is
+                // written.
+                dbOp.BeginTransaction();
+                if (DelUserUnit(sUserID, dbOp))
                 {
-                    dbOp.BeginTransaction();
                     bUpdateSuccess = dbOp.Update(dsUserUnit);
-                    dbOp.EndTransaction(bUpdateSuccess);
                 }
+                dbOp.EndTransaction(bUpdateSuccess);
+                bUnitSaved = bUpdateSuccess;
             }
             #endregion
             #region 用户权限
@@ -137,15 +143,15 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 // Only the user's function rows in sUnitID are deleted; rights in other units
                 // stay.
-                if (DelUserFun(sUserID, sUnitID))
+                dbOp.BeginTransaction();
+                if (DelUserFun(sUserID, sUnitID, dbOp))
                 {
-                    dbOp.BeginTransaction();
-                    bUpdateSuccess = dbOp.Update(dsUserFunction);
-                    dbOp.EndTransaction(bUpdateSuccess);
+                    bUpdateSuccess = dbOp.Update(dsUserFunction) && bUnitSaved;
                 }
+                dbOp.EndTransaction(bUpdateSuccess);
             }
             #endregion
-            // Holds the result of the last update that ran, or false if neither dataset had rows.
+            // True only when every save that ran succeeded, or false if neither dataset had rows.
             return bUpdateSuccess;
         }
         /// <summary>
@@ -254,45 +260,45 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <summary>
         /// 删除角色单位范围
         /// </summary>
-        public static Boolean DelRoleUnit(string roleid)
+        public static Boolean DelRoleUnit(string roleid, IDbOperator db = null)
         {
-            IDbOperator db = DataBaseVar.GetGlobalDbOperator();
+            db = db ?? DataBaseVar.GetGlobalDbOperator();
             string vSQLStr = string.Empty;
-            vSQLStr = string.Format("DELETE FROM Sys_RoleUnitRelation WHERE ROLEID = '" + SqlQuote(roleid) + "'");
+            vSQLStr = string.Format("DELETE FROM Sys_RoleUnitRelation WHERE ROLEID = '{0}'", SqlQuote(roleid));
             bool result = db.ExcuteCommand(vSQLStr);
             return result;
         }
         /// <summary>
         /// 删除角色权限
         /// </summary>
-        public static Boolean DelRoleFun(string roleid, string sUnitID)
+        public static Boolean DelRoleFun(string roleid, string sUnitID, IDbOperator db = null)
         {
-            IDbOperator db = DataBaseVar.GetGlobalDbOperator();
+            db = db ?? DataBaseVar.GetGlobalDbOperator();
             string vSQLStr = string.Empty;
-            vSQLStr = string.Format("DELETE FROM Sys_RoleFunctionUnitRelation WHERE ROLEID = '" + SqlQuote(roleid) + "' and unitid='" + SqlQuote(sUnitID) + "'");
+            vSQLStr = string.Format("DELETE FROM Sys_RoleFunctionUnitRelation WHERE ROLEID = '{0}' and unitid='{1}'", SqlQuote(roleid), SqlQuote(sUnitID));
             bool result = db.ExcuteCommand(vSQLStr);
             return result;
         }
           /// <summary>
         /// 删除用户单位范围
         /// </summary>
-        public static Boolean DelUserUnit(string userid)
+        public static Boolean DelUserUnit(string userid, IDbOperator db = null)
         {
-            IDbOperator db = DataBaseVar.GetGlobalDbOperator();
+            db = db ?? DataBaseVar.GetGlobalDbOperator();
             string vSQLStr = string.Empty;
-            vSQLStr = string.Format("DELETE FROM Sys_UserUnitRelation WHERE USERID = '" + SqlQuote(userid) + "'");
+            vSQLStr = string.Format("DELETE FROM Sys_UserUnitRelation WHERE USERID = '{0}'", SqlQuote(userid));
             bool result = db.ExcuteCommand(vSQLStr);
             return result;
         }
         /// <summary>
         /// 删除用户权限
         /// </summary>
-        public static Boolean DelUserFun(string userid, string sUnitID)
+        public static Boolean DelUserFun(string userid, string sUnitID, IDbOperator db = null)
         {
-            IDbOperator db = DataBaseVar.GetGlobalDbOperator();
+            db = db ?? DataBaseVar.GetGlobalDbOperator();
 
             string vSQLStr = string.Empty;
-            vSQLStr = string.Format("DELETE FROM Sys_UserFunctionUnitRelation WHERE USERID = '" + SqlQuote(userid) + "' and unitid='" + SqlQuote(sUnitID) + "'");
+            vSQLStr = string.Format("DELETE FROM Sys_UserFunctionUnitRelation WHERE USERID = '{0}' and unitid='{1}'", SqlQuote(userid), SqlQuote(sUnitID));
             bool result = db.ExcuteCommand(vSQLStr);
             return result;
         }

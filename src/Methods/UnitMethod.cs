@@ -637,7 +637,7 @@ namespace GarveVik.Biz.SysManage.Methods
             dsUnit = op.Read<Sys_Unit>(dsUnit._Sys_Unit.TableName, sqlText, Convert.ToInt32(start), Convert.ToInt32(limit));
 
             //查询总数
-            nTotalCount =Convert.ToInt32(op.QueryScalar("select count(tab.left01) from (" + sqlText + ") as tab"));
+            nTotalCount =Convert.ToInt32(op.QueryScalar("select count(*) from (" + sqlText + ") as tab"));
             if (!isTestSys)
             {
                 ValidUnitIsReg(ref dsUnit);
@@ -1029,7 +1029,7 @@ namespace GarveVik.Biz.SysManage.Methods
             IDbOperator op = DataBaseVar.GetGlobalDbOperator();
             string sqlText = string.Empty; ;
                         
-            string unitWhere = "JOIN sys_unit cu ON su.unitsyscode LIKE cu.UNITSYSCODE + '%' and cu.unitid = " + ToSqlNumber(lgunitid);             
+            string unitWhere = "JOIN sys_unit cu ON su.unitsyscode LIKE cu.UNITSYSCODE " + (DataBaseVar.GlobalDataBaseType == DataBaseType.Oracle ? "||" : "+") + " '%' and cu.unitid = " + ToSqlNumber(lgunitid);             
 
             sqlText = string.Format(@"SELECT su.*,d.left01
                                        FROM sys_unit su                                         

@@ -371,11 +371,12 @@ namespace GarveVik.Biz.SysManage.Methods
                 if (dt != null)
                     dsUE = (Data.SysManage.Sys_UserExtInfo)dt.DataSet;
                 dataOp.BeginTransaction();
-                bool result = dataOp.Update<Data.SysManage.Sys_User>(ds);
+                bool result = false;
                 if (ds != null)
                 {
                     try
                     { //执行保存用户角色关系表
+                        result = dataOp.Update<Data.SysManage.Sys_User>(ds);
 
                         string strSql = string.Format(@"DELETE Sys_RoleUserRelation 
                               WHERE USERID = '{0}'", EscapeSql(userID));
@@ -462,14 +463,23 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 ds._Sys_User.Columns.Remove("PERSONNAME");
             }
-            bool result = dataOp.Update<Data.SysManage.Sys_User>(ds);
-            if (dsRoleUser != null)
+            bool result;
+            try
             {
-                string strSql = string.Format(@"DELETE Sys_RoleUserRelation 
-                      WHERE USERID = '{0}'", EscapeSql(druser["USERID"].ToString()));
-                result = result && dataOp.ExcuteCommand(strSql);
+                result = dataOp.Update<Data.SysManage.Sys_User>(ds);
                 if (dsRoleUser != null)
-                    result = result && dataOp.Update<Data.SysManage.Sys_RoleUserRelation>(dsRoleUser);
+                {
+                    string strSql = string.Format(@"DELETE Sys_RoleUserRelation 
+                          WHERE USERID = '{0}'", EscapeSql(druser["USERID"].ToString()));
+                    result = result && dataOp.ExcuteCommand(strSql);
+                    if (dsRoleUser != null)
+                        result = result && dataOp.Update<Data.SysManage.Sys_RoleUserRelation>(dsRoleUser);
+                }
+            }
+            catch (Exception ex)
+            {
+                dataOp.EndTransaction(false);
+                throw new Exception(ex.Message);
             }
             if (dsUE != null)
             {
