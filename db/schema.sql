@@ -45,6 +45,8 @@ CREATE TABLE sys_flowarrow (ArrowId DECIMAL(18,0) NOT NULL PRIMARY KEY, FlowId D
 CREATE TABLE sys_flowcondition (ConditionId DECIMAL(18,0) NOT NULL PRIMARY KEY, FlowId DECIMAL(18,0), ArrowId DECIMAL(18,0),
   ParaName VARCHAR(100), Connection VARCHAR(10), LeftBracket VARCHAR(10), Operator VARCHAR(10),
   ConditionValue VARCHAR(200), RightBracket VARCHAR(10));
+CREATE TABLE sys_flowpara (FlowId DECIMAL(18,0) NOT NULL, ParaName VARCHAR(100) NOT NULL, ParaType VARCHAR(20),
+  PRIMARY KEY (FlowId, ParaName));
 CREATE TABLE sys_flowfunctionrole (RoleID VARCHAR(50) NOT NULL PRIMARY KEY, RoleName VARCHAR(100), Mnemonics VARCHAR(50),
   Sequence DECIMAL(18,0), Enable INT NOT NULL DEFAULT 1);
 CREATE TABLE sys_funroleuserrelation (RoleID VARCHAR(50) NOT NULL, UserID VARCHAR(50) NOT NULL, PRIMARY KEY (RoleID, UserID));

@@ -43,10 +43,11 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Throws<Exception>(() => FlowMethod.GetFlowForEdit(null));
 
             FlowMethod flows = new FlowMethod();
-            Assert.Equal("Finance", flows.GetFlowNodeByFlowID("1")._Sys_FlowNode[0]["UNITNAME"]);
-            Assert.Equal("Finance", flows.GetFlowParaByFlowID("1")._Sys_FlowPara[0]["UNITNAME"]);
-            Assert.Equal("Finance", flows.GetFlowArrowByFlowID("1")._Sys_FlowArrow[0]["UNITNAME"]);
-            Assert.Equal("Finance", flows.GetFlowConditionByFlowID("1")._Sys_FlowCondition[0]["UNITNAME"]);
+            Exec("INSERT INTO sys_flowpara VALUES (1, 'amount', 'decimal'), (2, 'dept', 'string')");
+            Assert.Equal(4, flows.GetFlowNodeByFlowID("1")._Sys_FlowNode.Rows.Count);
+            Assert.Equal(new[] { "amount" }, Values(flows.GetFlowParaByFlowID("1").Tables[0], "ParaName"));
+            Assert.Equal(3, flows.GetFlowArrowByFlowID("1")._Sys_FlowArrow.Rows.Count);
+            Assert.Equal(3, flows.GetFlowConditionByFlowID("1")._Sys_FlowCondition.Rows.Count);
             Assert.Throws<Exception>(() => flows.GetFlowNodeByFlowID(""));
         }
 
@@ -86,6 +87,12 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.True(FlowMethod.SaveFlow(edit._Sys_Flow[0], oneNode._Sys_FlowNode, new Sys_FlowArrow()._Sys_FlowArrow, new Sys_FlowCondition()._Sys_FlowCondition));
             Assert.Equal("Renamed", Scalar("SELECT FlowName FROM sys_flow WHERE FlowId = " + flowId));
             Assert.Equal(new[] { "Only" }, Sorted(FlowMethod.GetFlownodeForEdit(flowId.ToString()).Tables[0], "NodeName"));
+
+            oneNode = new Sys_FlowNode();
+            oneNode._Sys_FlowNode.Rows.Add(-6, flowId, "Other", "audit");
+            Assert.ThrowsAny<Exception>(() => FlowMethod.SaveFlow(edit._Sys_Flow[0], oneNode._Sys_FlowNode, null, null));
+            AssertNoOpenTransaction();
+            Assert.Equal(new[] { "Only" }, Sorted(FlowMethod.GetFlownodeForEdit(flowId.ToString()).Tables[0], "NodeName"));
         }
 
         [Fact]
@@ -110,6 +117,9 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal(3, FlowMethod.GetFlowNextNodeid(new[] { Para("dept", "Finance", true), Para("amount", "500", false) }, audit));
             Assert.Equal(4, FlowMethod.GetFlowNextNodeid(new[] { Para("dept", "Finance", true), Para("amount", "50", false) }, audit));
             Assert.Equal(-1, FlowMethod.GetFlowNextNodeid(new[] { Para("dept", "HR", true), Para("amount", "500", false) }, audit));
+            Assert.Throws<Exception>(() => FlowMethod.GetFlowNextNodeid(new[] { Para("amount", "500", false) }, audit));
+            Exec("UPDATE sys_flowcondition SET ConditionValue = 'O''Neil' WHERE ConditionId = 1");
+            Assert.Equal(3, FlowMethod.GetFlowNextNodeid(new[] { Para("dept", "O'Neil", true), Para("amount", "500", false) }, audit));
             Assert.True(FlowMethod.IsFlowNode(2));
             Assert.False(FlowMethod.IsFlowNode(4));
             Assert.False(FlowMethod.IsFlowNode(99));
@@ -196,6 +206,7 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal(1, first._Sys_FlowFunctionRole_New[0].FinUnitID);
             Assert.True(FunRoleUserMethod.SaveFunRole(DialogManner.NewDialog, Post(0, 2, 3), 0));
             Assert.Contains("优先级已经存在", Assert.Throws<Exception>(() => FunRoleUserMethod.SaveFunRole(DialogManner.NewDialog, Post(0, 2, 3), 0)).Message);
+            AssertNoOpenTransaction();
 
             Sys_FlowFunctionRole_New edit = FunRoleUserMethod.GetFunRoleByPostID("1");
             edit._Sys_FlowFunctionRole_New[0]["PostName"] = "Head post";
@@ -206,6 +217,12 @@ namespace GarveVik.Biz.SysManage.Tests
             DataTable posts = FunRoleUserMethod.GetFunRole("select * from Sys_FlowFunctionRole_New", 2).Tables[0];
             Assert.Equal(new[] { "1", "2" }, posts.Rows.Cast<DataRow>().Select(r => r["PostID"].ToString()));
             Assert.Null(FunRoleUserMethod.GetFunRole(null, 2));
+
+            Exec("INSERT INTO sys_flowfunctionrole_new (PostID, FunctionId, PriorityLevel, Enable) VALUES (9, '资产处置流程', 5, 1)");
+            edit = FunRoleUserMethod.GetFunRoleByPostID("1");
+            edit._Sys_FlowFunctionRole_New[0].PriorityLevel = 4;
+            Assert.True(FunRoleUserMethod.SaveFunRole(DialogManner.EditDialog, edit, 1));
+            Assert.Equal("1:4,2:3,9:5", Scalar("SELECT GROUP_CONCAT(CONCAT(PostID, ':', PriorityLevel) ORDER BY PostID) FROM sys_flowfunctionrole_new"));
 
             Exec("INSERT INTO ast_leaseauditdetail_new (AuditItemID, NextPostID) VALUES (1, 2)");
             Assert.Throws<Exception>(() => FunRoleUserMethod.DeleteFunRole("2"));

@@ -81,6 +81,7 @@ namespace GarveVik.Biz.SysManage.Tests
             Assert.Equal(new decimal[] { 1, 2 }, first._Sys_Desktop.Select(r => r.DeskId));
             Assert.True(DeskTopMethod.SaveDeskTop(Icons("zhang", 1, "menu")));
             Assert.True(DeskTopMethod.SaveDeskTop(Icons("li", 1, "menu")));
+            Assert.NotNull(FailingInserts("sys_desktop", () => DeskTopMethod.SaveDeskTop(Icons("zhang", 1, "menu"))));
             Assert.Equal(new decimal[] { 3 }, DeskTopMethod.GetDeskTop("zhang", "1", "menu", "资产管理")._Sys_Desktop.Select(r => r.DeskId));
             Assert.Equal(2, DeskTopMethod.GetDeskTop(null, "1", null, null)._Sys_Desktop.Rows.Count);
             Assert.True(DeskTopMethod.DelDeskTop("zhang", null, null, null));
@@ -99,6 +100,7 @@ namespace GarveVik.Biz.SysManage.Tests
         {
             Exec("INSERT INTO sys_parasetting VALUES ('资产管理', 'Old', 5, 'x'), ('资产管理', 'Other', 6, 'y'), ('系统管理', 'Kept', 5, 'z')");
             Assert.True(ParaSettingMethod.SavePara(AssetParas(5, "资产配置", "1", "资产处置", "0")));
+            Assert.NotNull(FailingInserts("sys_parasetting", () => ParaSettingMethod.SavePara(AssetParas(5, "资产配置", "0"))));
             Assert.Equal(new[] { "资产处置=0", "资产配置=1" },
                 ParaSettingMethod.SeachPara("5")._Sys_ParaSetting.Select(r => r.ParaName + "=" + r.ParaValue).OrderBy(s => s));
             Assert.False(ParaSettingMethod.SavePara(new Sys_ParaSetting()));

@@ -5,7 +5,7 @@ namespace GarveVik.Biz.SysManage.Methods
 {
     /// <summary>
     /// Reads, saves and deletes a user's desktop icons, selected by user, unit, function type and
-    /// subsystem.
+    /// subsystem. A delete given the caller's operator joins that operator's transaction.
     /// </summary>
     public class DeskTopMethod
     {
@@ -55,20 +55,28 @@ namespace GarveVik.Biz.SysManage.Methods
             if (dsDesk._Sys_Desktop.Rows.Count > 0)
             {
                 rw = (GarveVik.Data.SysManage.Sys_Desktop.Sys_DesktopRow)(dsDesk._Sys_Desktop.Rows[0]);
-                // The old icons are deleted before the transaction begins, so they stay deleted
-                // even when the later insert fails.
-                if (DelDeskTop(rw.UserId.ToString(), rw.UnitId.ToString(), rw.FuntionType.ToString(), rw.SubSysName.ToString()))
+                // The old icons are deleted in the same transaction, so they come back when the
+                // later insert fails.
+                dbOp.BeginTransaction();
+                try
                 {
-                    dbOp.BeginTransaction();
-                    foreach (GarveVik.Data.SysManage.Sys_Desktop.Sys_DesktopRow rows in dsDesk._Sys_Desktop.Rows)
+                    if (DelDeskTop(rw.UserId.ToString(), rw.UnitId.ToString(), rw.FuntionType.ToString(), rw.SubSysName.ToString(), dbOp))
                     {
-                        // Each row gets a new DESKID, so ids held by the incoming rows are not
-                        // kept.
-                        rows.DeskId = IdCodeManager.GetId("Sys_Desktop", "DESKID");
+                        foreach (GarveVik.Data.SysManage.Sys_Desktop.Sys_DesktopRow rows in dsDesk._Sys_Desktop.Rows)
+                        {
+                            // Each row gets a new DESKID, so ids held by the incoming rows are not
+                            // kept.
+                            rows.DeskId = IdCodeManager.GetId("Sys_Desktop", "DESKID");
+                        }
+                        bUpdateSuccess = dbOp.Update(dsDesk);
                     }
-                    bUpdateSuccess = dbOp.Update(dsDesk);
-                    dbOp.EndTransaction(bUpdateSuccess);
                 }
+                catch
+                {
+                    dbOp.EndTransaction(false);
+                    throw;
+                }
+                dbOp.EndTransaction(bUpdateSuccess);
             }
             return bUpdateSuccess;
         }
@@ -76,9 +84,9 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <summary>
         /// 删除桌面图标
         /// </summary>
-        public static Boolean DelDeskTop(string userid, string unitid, string funtiontype, string subsysname)
+        public static Boolean DelDeskTop(string userid, string unitid, string funtiontype, string subsysname, IDbOperator db = null)
         {
-            IDbOperator db = DataBaseVar.GetGlobalDbOperator();
+            db = db ?? DataBaseVar.GetGlobalDbOperator();
             string wherestr = string.Empty;
             if (!string.IsNullOrEmpty(userid))
             {

@@ -254,9 +254,8 @@ namespace GarveVik.Biz.SysManage.Methods
 
             Sys_FlowNode sysFlownode = new Sys_FlowNode();
 
-            string fullPara = string.Format(@"SELECT a.*,b.UNITNAME
-                  FROM Sys_Flow a 
-                          JOIN SYS_UNIT b ON a.FLOWUNITRANGE = b.UNITID
+            string fullPara = string.Format(@"SELECT a.*
+                  FROM Sys_FlowNode a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
             sysFlownode = (Sys_FlowNode)dbo.Read<Sys_FlowNode>(sysFlownode._Sys_FlowNode.TableName, fullPara);
@@ -282,9 +281,8 @@ namespace GarveVik.Biz.SysManage.Methods
 
             Sys_FlowPara sysFlowpara = new Sys_FlowPara();
 
-            string fullPara = string.Format(@"SELECT a.*,b.UNITNAME
-                  FROM Sys_Flow a 
-                          JOIN SYS_UNIT b ON a.FLOWUNITRANGE = b.UNITID
+            string fullPara = string.Format(@"SELECT a.*
+                  FROM Sys_FlowPara a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
             sysFlowpara = (Sys_FlowPara)dbo.Read<Sys_FlowPara>(sysFlowpara._Sys_FlowPara.TableName, fullPara);
@@ -311,9 +309,8 @@ namespace GarveVik.Biz.SysManage.Methods
 
             Sys_FlowArrow sysFlowarrow = new Sys_FlowArrow();
 
-            string fullPara = string.Format(@"SELECT a.*,b.UNITNAME
-                  FROM Sys_Flow a 
-                          JOIN SYS_UNIT b ON a.FLOWUNITRANGE = b.UNITID
+            string fullPara = string.Format(@"SELECT a.*
+                  FROM Sys_FlowArrow a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
             sysFlowarrow = (Sys_FlowArrow)dbo.Read<Sys_FlowArrow>(sysFlowarrow._Sys_FlowArrow.TableName, fullPara);
@@ -339,9 +336,8 @@ namespace GarveVik.Biz.SysManage.Methods
 
             Sys_FlowCondition sysFlowcondition = new Sys_FlowCondition();
 
-            string fullPara = string.Format(@"SELECT a.*,b.UNITNAME
-                  FROM Sys_Flow a 
-                          JOIN SYS_UNIT b ON a.FLOWUNITRANGE = b.UNITID
+            string fullPara = string.Format(@"SELECT a.*
+                  FROM Sys_FlowCondition a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
             sysFlowcondition = (Sys_FlowCondition)dbo.Read<Sys_FlowCondition>(sysFlowcondition._Sys_FlowCondition.TableName, fullPara);
@@ -381,116 +377,125 @@ namespace GarveVik.Biz.SysManage.Methods
             //开启事务
             dbo.BeginTransaction();
 
-            #region 生成新的流程主键
-            if (drflow.FlowId < 0)
-            {
-                drflow.FlowId = IdCodeManager.GetId("Sys_Flow", "FLOWID");
-            }
-            #endregion
-
-            if (dtflowarrow != null)
-            {
-                foreach (Sys_FlowArrow.Sys_FlowArrowRow drflowarrow in dtflowarrow)
-                {
-                    DataRow[] drflowconditions = null;
-
-                    #region 生成箭头主键
-                    // Condition rows must be selected by the old negative arrow id before it is
-                    // overwritten, or they would lose their link to the arrow.
-                    if (drflowarrow.ArrowId < 0)
-                    {
-                        drflowconditions = dtflowcondition.Select("ARROWID=" + drflowarrow.ArrowId);
-                        drflowarrow.ArrowId = IdCodeManager.GetId("Sys_FlowArrow", "ARROWID");
-                        foreach (DataRow drflowcondition in drflowconditions)
-                        {
-                            drflowcondition.BeginEdit();
-                            drflowcondition["ARROWID"] = Convert.ToInt32(drflowarrow.ArrowId);
-                            drflowcondition.EndEdit();
-                        }
-                        drflowarrow.FlowId = drflow.FlowId;
-                    }
-                    #endregion
-                }
-            }
-
-            if (dtflowcondition != null)
-            {
-                // Condition ids are assigned after the arrow pass, so ARROWID on these rows
-                // already holds the real arrow id.
-                foreach (Sys_FlowCondition.Sys_FlowConditionRow drflowcondition in dtflowcondition)
-                {
-                    #region 生成逻辑主键
-                    if (drflowcondition.ConditionId < 0)
-                    {
-                        drflowcondition.ConditionId = IdCodeManager.GetId("Sys_FlowCondition", "CONDITIONID");
-                        drflowcondition.FlowId = drflow.FlowId;
-                    }
-                    #endregion
-                }
-            }
-
-            if (dtflownode != null)
-            {
-                foreach (Sys_FlowNode.Sys_FlowNodeRow drflownode in dtflownode)
-                {
-                    #region 生成节点定义主键
-                    // As with arrows, arrows whose BEGINNODE or ENDNODE match this node's negative
-                    // id are found first and rewritten to the new id afterwards.
-                    if (drflownode.NodeId < 0)
-                    {
-                        DataRow[] drbeginarrows = null;
-                        DataRow[] drendarrows = null;
-
-                        if (dtflowarrow != null)
-                        {
-                            drbeginarrows = dtflowarrow.Select("BEGINNODE = " + drflownode.NodeId);
-                            drendarrows = dtflowarrow.Select("ENDNODE = " + drflownode.NodeId);
-                        }
-
-                        drflownode.NodeId = IdCodeManager.GetId("Sys_FlowNode", "NODEID");
-                        drflownode.FlowId = drflow.FlowId;
-
-                        if (drbeginarrows != null)
-                        {
-                            foreach (DataRow drbegin in drbeginarrows)
-                            {
-                                drbegin.BeginEdit();
-                                drbegin["BEGINNODE"] = drflownode.NodeId.ToString();
-                                drbegin.EndEdit();
-                            }
-                        }
-                        if (drendarrows != null)
-                        {
-                            foreach (DataRow drend in drendarrows)
-                            {
-                                drend.BeginEdit();
-                                drend["ENDNODE"] = drflownode.NodeId.ToString();
-                                drend.EndEdit();
-                            }
-                        }
-                    }
-                    #endregion
-
-                }
-            }
-
             //保存标识
             bool issaved = true;
 
-            // Saving replaces all child definitions of the flow. Existing node, arrow and
-            // condition rows are deleted first, then the in-memory tables are written back. Child
-            // rows not present in the passed tables are lost.
-            string[] strsqls = { "delete from sys_flownode where flowid=" + drflow.FlowId,
-                                   "delete from sys_flowarrow where flowid=" + drflow.FlowId,
-                                   "delete from sys_flowcondition where flowid=" + drflow.FlowId
-                                 };
+            try
+            {
+                #region 生成新的流程主键
+                if (drflow.FlowId < 0)
+                {
+                    drflow.FlowId = IdCodeManager.GetId("Sys_Flow", "FLOWID");
+                }
+                #endregion
 
-            // The && chain stops at the first failed step, and EndTransaction(false) then rolls
-            // back everything, including the deletes.
-            issaved = dbo.ExcuteCommands(strsqls) && dbo.Update<Sys_Flow>(dsflow)
-                    && dbo.Update<DataSet>(dtflownode.DataSet)
-                    && dbo.Update<DataSet>(dtflowarrow.DataSet)
-                    && dbo.Update<DataSet>(dtflowcondition.DataSet);
+                if (dtflowarrow != null)
+                {
+                    foreach (Sys_FlowArrow.Sys_FlowArrowRow drflowarrow in dtflowarrow)
+                    {
+                        DataRow[] drflowconditions = null;
+
+                        #region 生成箭头主键
+                        // Condition rows must be selected by the old negative arrow id before it is
+                        // overwritten, or they would lose their link to the arrow.
+                        if (drflowarrow.ArrowId < 0)
+                        {
+                            drflowconditions = dtflowcondition.Select("ARROWID=" + drflowarrow.ArrowId);
+                            drflowarrow.ArrowId = IdCodeManager.GetId("Sys_FlowArrow", "ARROWID");
+                            foreach (DataRow drflowcondition in drflowconditions)
+                            {
+                                drflowcondition.BeginEdit();
+                                drflowcondition["ARROWID"] = Convert.ToInt32(drflowarrow.ArrowId);
+                                drflowcondition.EndEdit();
+                            }
+                            drflowarrow.FlowId = drflow.FlowId;
+                        }
+                        #endregion
+                    }
+                }
+
+                if (dtflowcondition != null)
+                {
+                    // Condition ids are assigned after the arrow pass, so ARROWID on these rows
+                    // already holds the real arrow id.
+                    foreach (Sys_FlowCondition.Sys_FlowConditionRow drflowcondition in dtflowcondition)
+                    {
+                        #region 生成逻辑主键
+                        if (drflowcondition.ConditionId < 0)
+                        {
+                            drflowcondition.ConditionId = IdCodeManager.GetId("Sys_FlowCondition", "CONDITIONID");
+                            drflowcondition.FlowId = drflow.FlowId;
+                        }
+                        #endregion
+                    }
+                }
+
+                if (dtflownode != null)
+                {
+                    foreach (Sys_FlowNode.Sys_FlowNodeRow drflownode in dtflownode)
+                    {
+                        #region 生成节点定义主键
+                        // As with arrows, arrows whose BEGINNODE or ENDNODE match this node's negative
+                        // id are found first and rewritten to the new id afterwards.
+                        if (drflownode.NodeId < 0)
+                        {
+                            DataRow[] drbeginarrows = null;
+                            DataRow[] drendarrows = null;
+
+                            if (dtflowarrow != null)
+                            {
+                                drbeginarrows = dtflowarrow.Select("BEGINNODE = " + drflownode.NodeId);
+                                drendarrows = dtflowarrow.Select("ENDNODE = " + drflownode.NodeId);
+                            }
+
+                            drflownode.NodeId = IdCodeManager.GetId("Sys_FlowNode", "NODEID");
+                            drflownode.FlowId = drflow.FlowId;
+
+                            if (drbeginarrows != null)
+                            {
+                                foreach (DataRow drbegin in drbeginarrows)
+                                {
+                                    drbegin.BeginEdit();
+                                    drbegin["BEGINNODE"] = drflownode.NodeId.ToString();
+                                    drbegin.EndEdit();
+                                }
+                            }
+                            if (drendarrows != null)
+                            {
+                                foreach (DataRow drend in drendarrows)
+                                {
+                                    drend.BeginEdit();
+                                    drend["ENDNODE"] = drflownode.NodeId.ToString();
+                                    drend.EndEdit();
+                                }
+                            }
+                        }
+                        #endregion
+
+                    }
+                }
+
+                // Saving replaces all child definitions of the flow. Existing node, arrow and
+                // condition rows are deleted first, then the in-memory tables are written back. Child
+                // rows not present in the passed tables are lost.
+                string[] strsqls = { "delete from sys_flownode where flowid=" + drflow.FlowId,
+                                       "delete from sys_flowarrow where flowid=" + drflow.FlowId,
+                                       "delete from sys_flowcondition where flowid=" + drflow.FlowId
+                                     };
+
+                // The && chain stops at the first failed step, and EndTransaction(false) then rolls
+                // back everything, including the deletes.
+                issaved = dbo.ExcuteCommands(strsqls) && dbo.Update<Sys_Flow>(dsflow)
+                        && dbo.Update<DataSet>(dtflownode.DataSet)
+                        && dbo.Update<DataSet>(dtflowarrow.DataSet)
+                        && dbo.Update<DataSet>(dtflowcondition.DataSet);
+            }
+            catch
+            {
+                // Whatever fails after the transaction began rolls it back, the deletes included.
+                dbo.EndTransaction(false);
+                throw;
+            }
 
             dbo.EndTransaction(issaved);
 
@@ -617,8 +622,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
                 // One-row table whose columns are the parameters, so each arrow's conditions can
                 // be tested as a DataTable.Select filter expression. Column names must equal the
-                // PARANAME values used in the conditions, or Select throws and routing falls back
-                // to -1.
+                // PARANAME values used in the conditions, or Select throws and routing fails.
                 DataTable dt = new DataTable();
 
                 //生成表结构
@@ -716,7 +720,7 @@ namespace GarveVik.Biz.SysManage.Methods
                             strCondition += " " + drSysFlowcondition["operator"].ToString() + " ";
                             if (getparainfoFunc.Invoke(drSysFlowcondition["paraname"].ToString()).paraType)
                             {
-                                strCondition += " '" + drSysFlowcondition["conditionvalue"].ToString() + "' ";
+                                strCondition += " '" + drSysFlowcondition["conditionvalue"].ToString().Replace("'", "''") + "' ";
                             }
                             else
                             {
@@ -739,7 +743,8 @@ namespace GarveVik.Biz.SysManage.Methods
             }
             catch (Exception e)
             {
-                string execpt = e.Message;
+                // -1 means the approval has passed, so a routing error must not fall through to it.
+                throw new Exception("流程条件判断失败:" + e.Message, e);
             }
 
             return nextNodeid;

@@ -44,6 +44,7 @@ namespace GarveVik.Biz.SysManage.Methods
                     }
                     catch (Exception)
                     {
+                        dbOperator.EndTransaction(false);
                         throw new Exception("生成ROLEID失败");
                     }
                     // A new role's Sequence equals its numeric ROLEID, so roles sort in the order
@@ -59,7 +60,16 @@ namespace GarveVik.Biz.SysManage.Methods
 
             #region 写数据库
             // An edited row keeps its RoleID and Sequence; only the dataset changes are written.
-            bool result = dbOperator.Update<Sys_FlowFunctionRole>(dsFlowRole);
+            bool result;
+            try
+            {
+                result = dbOperator.Update<Sys_FlowFunctionRole>(dsFlowRole);
+            }
+            catch
+            {
+                dbOperator.EndTransaction(false);
+                throw;
+            }
             dbOperator.EndTransaction(result);
             #endregion
 

@@ -83,47 +83,56 @@ namespace GarveVik.Biz.SysManage.Methods
             Sys_FlowFunctionRole_New.Sys_FlowFunctionRole_NewRow drFunRole = dsFunRole._Sys_FlowFunctionRole_New[0];
             if (drFunRole == null)
                 throw new Exception("不能保存空的数据行");
-            // The transaction is opened before the duplicate check, so the exceptions thrown below
-            // leave without EndTransaction being called.
+            // The transaction is opened before the duplicate check; an exception thrown below
+            // rolls it back before it leaves.
             dbhelper.BeginTransaction();
 
-            //检查优先级是否重复
-            decimal posid = drFunRole.PostID;
-            // Priority must be unique within a FunctionId. On update the post's own row is
-            // excluded by postid; a new row (PostID 0 or less) is checked against all rows.
-            // Disabled posts are counted too.
-            sql = @" select count(postid) from Sys_FlowFunctionRole_New where FunctionId = '" +
-                        SqlText(drFunRole.FunctionId) + "' and prioritylevel = " + drFunRole.PriorityLevel + ((posid > 0)? (" and postid != " + posid) : string.Empty);
-
-            if (dbhelper.QueryScalar<int>(sql) > 0)
-                throw new Exception("您所填写的优先级已经存在,请重新填写!");
-
-            switch (dialogmanner)
+            try
             {
-                case DialogManner.NewDialog:
-                    // The new PostID is taken only after the duplicate check, so a rejected
-                    // priority does not use up an id.
-                    try { drFunRole.PostID = IdCodeManager.GetId("Sys_FlowFunctionRole_New", "PostID"); }
-                    catch { throw new Exception("生成PostID失败!"); }
+                //检查优先级是否重复
+                decimal posid = drFunRole.PostID;
+                // Priority must be unique within a FunctionId. On update the post's own row is
+                // excluded by postid; a new row (PostID 0 or less) is checked against all rows.
+                // Disabled posts are counted too.
+                sql = @" select count(postid) from Sys_FlowFunctionRole_New where FunctionId = '" +
+                            SqlText(drFunRole.FunctionId) + "' and prioritylevel = " + drFunRole.PriorityLevel + ((posid > 0)? (" and postid != " + posid) : string.Empty);
 
-                    //财务单位
-                    drFunRole.FinUnitID = UnitMethod.FindFinaUnitInfoByUnitId((decimal)drFunRole.FinUnitID).UnitID;
+                if (dbhelper.QueryScalar<int>(sql) > 0)
+                    throw new Exception("您所填写的优先级已经存在,请重新填写!");
 
-                    break;
-                case DialogManner.EditDialog:
-                    // Every post above the old priority moves up by one, across all functions and
-                    // finance units. Example: beforePriLevel 3 turns priorities 4 and 5 into 5 and
-                    // 6. A value of 0 or less skips the shift.
-                    if (beforePriLevel > 0)
-                    {
-                        sql = " update Sys_FlowFunctionRole_New set prioritylevel = prioritylevel + 1 where prioritylevel > "
-                            + beforePriLevel;
-                        dbhelper.ExcuteCommand(sql);
-                    }
+                switch (dialogmanner)
+                {
+                    case DialogManner.NewDialog:
+                        // The new PostID is taken only after the duplicate check, so a rejected
+                        // priority does not use up an id.
+                        try { drFunRole.PostID = IdCodeManager.GetId("Sys_FlowFunctionRole_New", "PostID"); }
+                        catch { throw new Exception("生成PostID失败!"); }
 
-                    break;
+                        //财务单位
+                        drFunRole.FinUnitID = UnitMethod.FindFinaUnitInfoByUnitId((decimal)drFunRole.FinUnitID).UnitID;
+
+                        break;
+                    case DialogManner.EditDialog:
+                        // Every post of the same function above both the old and the new priority
+                        // moves up by one, so none lands on the new priority. Example: beforePriLevel
+                        // 3 kept at 3 turns priorities 4 and 5 into 5 and 6. A value of 0 or less
+                        // skips the shift.
+                        if (beforePriLevel > 0)
+                        {
+                            sql = " update Sys_FlowFunctionRole_New set prioritylevel = prioritylevel + 1 where prioritylevel > "
+                                + Math.Max(beforePriLevel, drFunRole.PriorityLevel) + " and FunctionId = '" + SqlText(drFunRole.FunctionId) + "'";
+                            dbhelper.ExcuteCommand(sql);
+                        }
+
+                        break;
+                }
+                bRet = dbhelper.Update<Sys_FlowFunctionRole_New>(dsFunRole);
             }
-            bRet = dbhelper.Update<Sys_FlowFunctionRole_New>(dsFunRole);
+            catch
+            {
+                dbhelper.EndTransaction(false);
+                throw;
+            }
 
             // Commits when Update succeeded and rolls back otherwise.
             dbhelper.EndTransaction(bRet);

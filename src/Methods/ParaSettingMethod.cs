@@ -23,19 +23,19 @@ namespace GarveVik.Biz.SysManage.Methods
             // returns false.
             if (dsPara != null  && dsPara.Tables[0].Rows.Count > 0)
             {
+                // The unit's old asset-management rows are deleted in the same transaction, so the
+                // update writes the full new set, and a failed update keeps the old one.
+                dbtool.BeginTransaction();
+
                 //先删除参数
-                if (DelPara(dsPara))
+                if (DelPara(dsPara, dbtool))
                 {
-                    // The unit's old asset-management rows are deleted before this, so the update
-                    // writes the full new set.
-                    dbtool.BeginTransaction();
-
                     state = dbtool.Update<Sys_ParaSetting>(dsPara);
-
-                    // The update result decides how the transaction ends and is also what the
-                    // method returns.
-                    dbtool.EndTransaction(state);
                 }
+
+                // The update result decides how the transaction ends and is also what the
+                // method returns.
+                dbtool.EndTransaction(state);
             }
 
             return state;
@@ -47,10 +47,11 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <summary>
         /// 参数删除
         /// </summary>
+        /// <param name="dbtool">调用方的数据库操作对象(加入其事务),为空时自建</param>
         /// <returns>参数删除是否成功</returns>
-        public static bool DelPara(Sys_ParaSetting dsPara)
+        public static bool DelPara(Sys_ParaSetting dsPara, IDbOperator dbtool = null)
         {
-            IDbOperator dbtool = DataBaseVar.GetGlobalDbOperator();
+            dbtool = dbtool ?? DataBaseVar.GetGlobalDbOperator();
             string strSQL = string.Empty;
 
             // The unit id comes from the first row only, so every row is taken to belong to that
