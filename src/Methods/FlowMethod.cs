@@ -231,7 +231,7 @@ namespace GarveVik.Biz.SysManage.Methods
             string fullPara = string.Format(@"SELECT flowhtml from sys_flow
                   WHERE FLOWID = {0}", SqlNumber(flowid));
 
-            sysFlow = (Sys_Flow)dbo.Read<Sys_Flow>(sysFlow._Sys_Flow.TableName, fullPara);
+            sysFlow = dbo.Read<Sys_Flow>(sysFlow._Sys_Flow.TableName, fullPara);
 
             return sysFlow;
         }
@@ -258,7 +258,7 @@ namespace GarveVik.Biz.SysManage.Methods
                   FROM Sys_FlowNode a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
-            sysFlownode = (Sys_FlowNode)dbo.Read<Sys_FlowNode>(sysFlownode._Sys_FlowNode.TableName, fullPara);
+            sysFlownode = dbo.Read<Sys_FlowNode>(sysFlownode._Sys_FlowNode.TableName, fullPara);
 
             return sysFlownode;
         }
@@ -285,7 +285,7 @@ namespace GarveVik.Biz.SysManage.Methods
                   FROM Sys_FlowPara a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
-            sysFlowpara = (Sys_FlowPara)dbo.Read<Sys_FlowPara>(sysFlowpara._Sys_FlowPara.TableName, fullPara);
+            sysFlowpara = dbo.Read<Sys_FlowPara>(sysFlowpara._Sys_FlowPara.TableName, fullPara);
 
             return sysFlowpara;
         }
@@ -313,7 +313,7 @@ namespace GarveVik.Biz.SysManage.Methods
                   FROM Sys_FlowArrow a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
-            sysFlowarrow = (Sys_FlowArrow)dbo.Read<Sys_FlowArrow>(sysFlowarrow._Sys_FlowArrow.TableName, fullPara);
+            sysFlowarrow = dbo.Read<Sys_FlowArrow>(sysFlowarrow._Sys_FlowArrow.TableName, fullPara);
 
             return sysFlowarrow;
         }
@@ -340,7 +340,7 @@ namespace GarveVik.Biz.SysManage.Methods
                   FROM Sys_FlowCondition a 
                   WHERE a.FlowId = {0}", SqlNumber(flowid));
 
-            sysFlowcondition = (Sys_FlowCondition)dbo.Read<Sys_FlowCondition>(sysFlowcondition._Sys_FlowCondition.TableName, fullPara);
+            sysFlowcondition = dbo.Read<Sys_FlowCondition>(sysFlowcondition._Sys_FlowCondition.TableName, fullPara);
 
             return sysFlowcondition;
         }
@@ -678,7 +678,7 @@ namespace GarveVik.Biz.SysManage.Methods
                 ssql = "select * from sys_flowarrow  where beginnode = " + nodeinfo.nodeid.ToString();
 
                 //获取流程信息
-                Sys_FlowArrow sysFlowarrow = (Sys_FlowArrow)dbo.Read<Sys_FlowArrow>("Sys_FlowArrow", ssql);
+                Sys_FlowArrow sysFlowarrow = dbo.Read<Sys_FlowArrow>("Sys_FlowArrow", ssql);
                 if (sysFlowarrow._Sys_FlowArrow.Rows.Count <= 0)
                 {
                     nextNodeid = -1;
@@ -688,7 +688,7 @@ namespace GarveVik.Biz.SysManage.Methods
                 {
                     ssql = "select * from sys_flowcondition  where arrowid = " + drFlowarrow.ArrowId.ToString();
 
-                    Sys_FlowCondition sysFlowcondition = (Sys_FlowCondition)dbo.Read<Sys_FlowCondition>("Sys_FlowCondition", ssql);
+                    Sys_FlowCondition sysFlowcondition = dbo.Read<Sys_FlowCondition>("Sys_FlowCondition", ssql);
 
                     string strCondition = string.Empty;
                     // The expression starts as an always-true term. An arrow with no usable

@@ -109,7 +109,7 @@ namespace GarveVik.Biz.SysManage.Methods
                         catch { throw new Exception("生成PostID失败!"); }
 
                         //财务单位
-                        drFunRole.FinUnitID = UnitMethod.FindFinaUnitInfoByUnitId((decimal)drFunRole.FinUnitID).UnitID;
+                        drFunRole.FinUnitID = UnitMethod.FindFinaUnitInfoByUnitId(drFunRole.FinUnitID).UnitID;
 
                         break;
                     case DialogManner.EditDialog:
