@@ -877,8 +877,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
                 for (int i = 0; i < roleidS.Length; i++)
                 {
-                    string t = roleidS[i];
-                    strroleid += ",'" + SqlText(t) + "'";
+                    strroleid += ",'" + SqlText(roleidS[i]) + "'";
                 }
                 strroleid = strroleid.Remove(0, 1);
             }
@@ -1025,7 +1024,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
             string unitsyscode = dbo.QueryScalar(fullPara);
 
-            foreach (var v in functionnameList.ToArray())
+            foreach (var v in functionnameList)
             {
                 // unitid must parse as int here, or int.Parse throws.
                 NodeInfo ni = GetFlowNodeInfo(int.Parse(unitid), v);

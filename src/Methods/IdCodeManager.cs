@@ -90,7 +90,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
                 bool IsCodeOV = true;
 
-                foreach (char subcode in subCode.ToCharArray())
+                foreach (char subcode in subCode)
                 {
                     if (subcode != '9')
                     {

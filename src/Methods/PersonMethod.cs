@@ -277,8 +277,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
             // sql must hold at least two statements: sql[0] is the page query and sql[1] is the
             // count query.
-            DataBaseType DbType = DataBaseVar.GlobalDataBaseType;
-            switch (DbType)
+            switch (DataBaseVar.GlobalDataBaseType)
             {
                 case DataBaseType.SybaseAdaptiveServerEnterprise:
                     break;

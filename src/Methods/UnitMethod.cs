@@ -409,8 +409,6 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <returns>校验位</returns>
         public static string GetOrganCodeCheckBit(string organCode)
         {
-            IDbOperator op = DataBaseVar.GetGlobalDbOperator();
-            
             //验证传入的代码长度
             if (organCode.Length != 8)
             {
@@ -660,9 +658,6 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <returns></returns>
         public static Sys_Unit GetUnitAndChildRightByUser(string userid, string unitid, ref string unitIDs,bool isTestSys, string start, string limit, ref int nTotalCount)
         {
-            IDbOperator op = DataBaseVar.GetGlobalDbOperator();
-            string sqlText = string.Empty;
-
             Sys_Unit dsUnit = GetUserJointUnitInfo(userid, unitid, string.Empty, string.Empty, isTestSys, start, limit, ref nTotalCount);
             foreach (Sys_Unit.Sys_UnitRow row in dsUnit._Sys_Unit.Rows)
             {
@@ -854,7 +849,7 @@ namespace GarveVik.Biz.SysManage.Methods
             
             
             //////////////验证二级节点单位,第二层节点均设置了主管部门
-            string gradeName = string.Empty,subordinateToWho = string.Empty,subordinateToWho1=string.Empty;
+            string gradeName = string.Empty,subordinateToWho = string.Empty;
             string[] levelUnitsArr = null;
             sqlText = @"select unitid,unitname,unitsyscode from sys_unit where unitlevel = 2 and enable = 1";
             tempDs = op.Read(sqlText);
@@ -932,8 +927,8 @@ namespace GarveVik.Biz.SysManage.Methods
                                 {
                                     string[] levelUnit;
                                     string[] levelUnitName;
-                                    levelUnit = (subordinateToWho.TrimEnd(','.ToString().ToCharArray())).Split(','.ToString().ToCharArray());
-                                    levelUnitName = (gradeName.TrimEnd(','.ToString().ToCharArray())).Split(','.ToString().ToCharArray());
+                                    levelUnit = subordinateToWho.TrimEnd(',').Split(',');
+                                    levelUnitName = gradeName.TrimEnd(',').Split(',');
 
 
                                     if (levelUnit.Length > 0)
@@ -1027,7 +1022,7 @@ namespace GarveVik.Biz.SysManage.Methods
         public static Sys_Unit GetUnitByUType(string userid, string lgunitid, string unittype)
         {
             IDbOperator op = DataBaseVar.GetGlobalDbOperator();
-            string sqlText = string.Empty; ;
+            string sqlText = string.Empty;
                         
             string unitWhere = "JOIN sys_unit cu ON su.unitsyscode LIKE cu.UNITSYSCODE " + (DataBaseVar.GlobalDataBaseType == DataBaseType.Oracle ? "||" : "+") + " '%' and cu.unitid = " + ToSqlNumber(lgunitid);             
 

@@ -77,7 +77,6 @@ namespace GarveVik.Biz.SysManage.Methods
                 throw new Exception("用户名不存在!或者连接服务器失败!");
             }
 
-            Data.SysManage.Sys_User dsUser = new Data.SysManage.Sys_User();
             strSql = @"select userpsw from Sys_User where userid = '" + EscapeSql(userName) + @"' and enable = 1";
             UserPsw = dataOp.QueryScalar(strSql);
             if (!string.IsNullOrEmpty(UserPsw))
@@ -422,7 +421,6 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <returns></returns>
         public static bool AddUser(Data.SysManage.Sys_User dsuser, Data.SysManage.Sys_RoleUserRelation dsRoleUser, Data.SysManage.Sys_UserExtInfo ds)
         {
-            IDbOperator dataOp = DataBaseVar.GetGlobalDbOperator();
             if (dsuser._Sys_User.Rows.Count > 0)
             {
                 return AddUser((Data.SysManage.Sys_User.Sys_UserRow)dsuser._Sys_User.Rows[0], dsRoleUser == null ? null : dsRoleUser._Sys_RoleUserRelation, ds == null ? null : ds._Sys_UserExtInfo);
@@ -507,7 +505,6 @@ namespace GarveVik.Biz.SysManage.Methods
         /// <returns></returns>
         public static bool ModiUser(Data.SysManage.Sys_User dsuser, Data.SysManage.Sys_RoleUserRelation dsRoleUser, Data.SysManage.Sys_UserExtInfo ds)
         {
-            IDbOperator dataOp = DataBaseVar.GetGlobalDbOperator();
             if (dsuser._Sys_User.Rows.Count > 0)
             {
                 return ModiUser((Data.SysManage.Sys_User.Sys_UserRow)dsuser._Sys_User.Rows[0], dsRoleUser == null ? null : dsRoleUser._Sys_RoleUserRelation, ds == null ? null : ds._Sys_UserExtInfo);
