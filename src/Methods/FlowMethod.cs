@@ -938,9 +938,9 @@ namespace GarveVik.Biz.SysManage.Methods
                       WHERE c.UserID = '{0}') a
                   WHERE a.unitid = {1}", SqlText(userid), SqlNumber(unitid));
 
-            string sys_code = dbo.QueryScalar(fullPara);
+            string grantedUnitid = dbo.QueryScalar(fullPara);
 
-            if (string.IsNullOrEmpty(sys_code))
+            if (string.IsNullOrEmpty(grantedUnitid))
             {
                 return false;
             }
@@ -1009,9 +1009,9 @@ namespace GarveVik.Biz.SysManage.Methods
             Sys_UserFunctionUnitRelation sysUFUnitR = new Sys_UserFunctionUnitRelation();
             sysUFUnitR = dbo.Read<Sys_UserFunctionUnitRelation>(sysUFUnitR._Sys_UserFunctionUnitRelation.TableName, fullPara);
 
-            foreach (Sys_UserFunctionUnitRelation.Sys_UserFunctionUnitRelationRow functionname in sysUFUnitR._Sys_UserFunctionUnitRelation.Rows)
+            foreach (Sys_UserFunctionUnitRelation.Sys_UserFunctionUnitRelationRow row in sysUFUnitR._Sys_UserFunctionUnitRelation.Rows)
             {
-                functionnameList.Add(functionname.FunctionName);
+                functionnameList.Add(row.FunctionName);
             }
             #endregion
 
@@ -1024,12 +1024,12 @@ namespace GarveVik.Biz.SysManage.Methods
 
             string unitsyscode = dbo.QueryScalar(fullPara);
 
-            foreach (var v in functionnameList)
+            foreach (string functionname in functionnameList)
             {
                 // unitid must parse as int here, or int.Parse throws.
-                NodeInfo ni = GetFlowNodeInfo(int.Parse(unitid), v);
+                NodeInfo ni = GetFlowNodeInfo(int.Parse(unitid), functionname);
                 //判断流程类型
-                if (v.Contains("DeployFlow"))
+                if (functionname.Contains("DeployFlow"))
                 {
                     #region 查询当前节点符合条件的单据数量
                     fullPara = string.Format(@"SELECT a.*
@@ -1046,7 +1046,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
                     #endregion
                 }
-                else if (v.Contains("LeaseFlow"))
+                else if (functionname.Contains("LeaseFlow"))
                 {
                     #region 查询当前节点符合条件的单据数量
                     fullPara = string.Format(@"SELECT a.*
@@ -1062,7 +1062,7 @@ namespace GarveVik.Biz.SysManage.Methods
 
                     #endregion
                 }
-                else if (v.Contains("DisposeFlow"))
+                else if (functionname.Contains("DisposeFlow"))
                 {
                     #region 查询当前节点符合条件的单据数量
 

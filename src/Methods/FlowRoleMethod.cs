@@ -154,12 +154,12 @@ namespace GarveVik.Biz.SysManage.Methods
 
             #region 数据库设置
             string sqlcmd = string.Empty;
-            string msg = string.Empty;
+            string sqlcheck = string.Empty;
             bool result=true;
             // The query returns NULL when any user is linked to the role and 1 when none is, so an
             // empty result means the role is in use.
-            msg = @"select case when count(1)>0 then null when count(1)=0 then 1 end as num from SYS_FUNROLEUSERRELATION where roleid=" + roleid;
-            string num = dbOperator.QueryScalar(msg);
+            sqlcheck = @"select case when count(1)>0 then null when count(1)=0 then 1 end as num from SYS_FUNROLEUSERRELATION where roleid=" + roleid;
+            string num = dbOperator.QueryScalar(sqlcheck);
             if(string.IsNullOrEmpty(num))
             throw new Exception("该岗位已经有用户!不允许删除!");
             // A role with no linked users is only disabled; its row remains.

@@ -25,7 +25,7 @@ namespace GarveVik.Biz.SysManage.Methods
         {
            
             IDbOperator dbhelper = DataBaseVar.GetGlobalDbOperator();
-            System.Data.DataSet dsUnit = null;
+            System.Data.DataSet dsFunRole = null;
             if (!string.IsNullOrEmpty(sql))
             {
                 // Appends with AND when the caller's SQL already contains "where" anywhere,
@@ -39,9 +39,9 @@ namespace GarveVik.Biz.SysManage.Methods
                 // Posts come back in ascending priority order. With null or empty SQL nothing is
                 // read and null is returned.
                 sql += " order by PriorityLevel";
-                dsUnit = dbhelper.Read(sql);
+                dsFunRole = dbhelper.Read(sql);
             }
-            return dsUnit;
+            return dsFunRole;
         }
 
         /// <summary>
@@ -179,9 +179,9 @@ namespace GarveVik.Biz.SysManage.Methods
         public static Sys_FunroleUserRelation_New GetFunRoleUserRalation(string sql)
         {
             IDbOperator dbhelper = DataBaseVar.GetGlobalDbOperator();
-            Sys_FunroleUserRelation_New dsUnit = new Sys_FunroleUserRelation_New();
-            dsUnit = dbhelper.Read<Sys_FunroleUserRelation_New>(dsUnit._Sys_FunroleUserRelation_New.TableName, sql);
-            return dsUnit;
+            Sys_FunroleUserRelation_New dsFunRoleUserRl = new Sys_FunroleUserRelation_New();
+            dsFunRoleUserRl = dbhelper.Read<Sys_FunroleUserRelation_New>(dsFunRoleUserRl._Sys_FunroleUserRelation_New.TableName, sql);
+            return dsFunRoleUserRl;
         }
 
         /// <summary>
@@ -201,13 +201,13 @@ namespace GarveVik.Biz.SysManage.Methods
                 throw new Exception("不能保存空的数据行!");
             }
             //查询是否存在
-            string postid = "select count(userid) from Sys_FunroleUserRelation_New where postid = "
+            string sql = "select count(userid) from Sys_FunroleUserRelation_New where postid = "
                 + dsFunRoleUserRl._Sys_FunroleUserRelation_New[0].PostID
                 + " and userid = '" + SqlText(dsFunRoleUserRl._Sys_FunroleUserRelation_New[0].UserID) + "'";
 
             // The same user may not be linked to the same post twice. The check runs outside the
             // transaction opened below.
-            if (dbhelper.QueryScalar<int>(postid) > 0)
+            if (dbhelper.QueryScalar<int>(sql) > 0)
                 throw new Exception("您所填写的用户已经在此岗位中,请选择其他用户!");
 
             dbhelper.BeginTransaction();
