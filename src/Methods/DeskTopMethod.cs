@@ -62,11 +62,11 @@ namespace GarveVik.Biz.SysManage.Methods
                 {
                     if (DelDeskTop(rw.UserId.ToString(), rw.UnitId.ToString(), rw.FuntionType.ToString(), rw.SubSysName.ToString(), dbOp))
                     {
-                        foreach (GarveVik.Data.SysManage.Sys_Desktop.Sys_DesktopRow rows in dsDesk._Sys_Desktop.Rows)
+                        foreach (GarveVik.Data.SysManage.Sys_Desktop.Sys_DesktopRow row in dsDesk._Sys_Desktop.Rows)
                         {
                             // Each row gets a new DESKID, so ids held by the incoming rows are not
                             // kept.
-                            rows.DeskId = IdCodeManager.GetId("Sys_Desktop", "DESKID");
+                            row.DeskId = IdCodeManager.GetId("Sys_Desktop", "DESKID");
                         }
                         bUpdateSuccess = dbOp.Update(dsDesk);
                     }

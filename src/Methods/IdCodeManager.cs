@@ -88,18 +88,18 @@ namespace GarveVik.Biz.SysManage.Methods
             {
                 string subCode=string.IsNullOrEmpty(upCode)?sysCodeMax:sysCodeMax.Substring(upCode.Length);
 
-                bool IsCodeOV = true;
+                bool isCodeUsedUp = true;
 
-                foreach (char subcode in subCode)
+                foreach (char digit in subCode)
                 {
-                    if (subcode != '9')
+                    if (digit != '9')
                     {
-                        IsCodeOV = false;
+                        isCodeUsedUp = false;
                         break;
                     }
                 }
 
-                if (IsCodeOV)
+                if (isCodeUsedUp)
                 {
                     throw new Exception("Code管理器设置的编码规则长度不够,已经被使用完毕!");
                 }

@@ -759,9 +759,9 @@ namespace GarveVik.Biz.SysManage.Methods
             //临时数组
             string[] sqlTextArr = null;
             string[] aliasArr = null;
-            string[] unitSyscodeArr = null;
+            string[] unitNameArr = null;
             string errorMessage = string.Empty;
-            string errorMessage1 = string.Empty;
+            string multipleMessage = string.Empty;
             int i = 0,rowsCount = 0;
            
             string sqlText=string.Empty;
@@ -780,13 +780,13 @@ namespace GarveVik.Biz.SysManage.Methods
                         i = 0;
                         sqlTextArr = new string[rowsCount];
                         aliasArr = new string[rowsCount];
-                        unitSyscodeArr = new string[rowsCount];
+                        unitNameArr = new string[rowsCount];
 
                         //生成查询所有一级下的所有三级节点财政部门Sql语句
                         foreach (DataRow row in tempDs.Tables[0].Rows)
                         {
                             aliasArr[i] = "table" + row["unitid"].ToString();
-                            unitSyscodeArr[i] = row["unitname"].ToString();
+                            unitNameArr[i] = row["unitname"].ToString();
                             sqlTextArr[i] = string.Format(@"select unitid,unitname from sys_unit a
                                                         join ast_unit b on a.unitid = b.astunitid and b.enable = 1
                                                         where a.unitsyscode like'{0}%' and b.left01 = '财政部门'
@@ -803,32 +803,32 @@ namespace GarveVik.Biz.SysManage.Methods
                             if (tempDs.Tables.Count > 0)
                             {
                                 i = 0;
-                                errorMessage = string.Empty; errorMessage1 = string.Empty;
+                                errorMessage = string.Empty; multipleMessage = string.Empty;
                                                                 
                                
-                                foreach ( DataTable row in tempDs.Tables )
+                                foreach ( DataTable table in tempDs.Tables )
                                 {
                                     //第三级节点没设置财政部门
-                                    if ( row.Rows.Count == 0 )
+                                    if ( table.Rows.Count == 0 )
                                     {
-                                        errorMessage = errorMessage + unitSyscodeArr[i] + ";<br>";
+                                        errorMessage = errorMessage + unitNameArr[i] + ";<br>";
                                     }
                                     //第三级节点设了两个财政部门
-                                    if ( row.Rows.Count > 1 )
+                                    if ( table.Rows.Count > 1 )
                                     {
-                                        errorMessage1 = errorMessage1 + unitSyscodeArr[i] + ";<br>";
+                                        multipleMessage = multipleMessage + unitNameArr[i] + ";<br>";
                                     }
                                     i++;                                        
 
                                 }
 
                                 //如果有错误的单位，抛出异常
-                                if (!string.IsNullOrEmpty(errorMessage) || !string.IsNullOrEmpty(errorMessage1))
+                                if (!string.IsNullOrEmpty(errorMessage) || !string.IsNullOrEmpty(multipleMessage))
                                 {
                                     if ( !string.IsNullOrEmpty( errorMessage ) )
                                         errorMessage = "第三级节点未设置财政部门有:<br>" + errorMessage;
-                                    if ( !string.IsNullOrEmpty( errorMessage1 ) )
-                                        errorMessage = errorMessage + "第三级节点设了多个财政部门有:<br>" + errorMessage1;
+                                    if ( !string.IsNullOrEmpty( multipleMessage ) )
+                                        errorMessage = errorMessage + "第三级节点设了多个财政部门有:<br>" + multipleMessage;
                                     throw new Exception( "错误提示信息如下:<br>" + errorMessage);
                                 }
                             }
@@ -849,8 +849,8 @@ namespace GarveVik.Biz.SysManage.Methods
             
             
             //////////////验证二级节点单位,第二层节点均设置了主管部门
-            string gradeName = string.Empty,subordinateToWho = string.Empty;
-            string[] levelUnitsArr = null;
+            string unitNames = string.Empty,unitSyscodes = string.Empty;
+            string[] unitSyscodeArr = null;
             sqlText = @"select unitid,unitname,unitsyscode from sys_unit where unitlevel = 2 and enable = 1";
             tempDs = op.Read(sqlText);
             if (tempDs != null)
@@ -864,15 +864,15 @@ namespace GarveVik.Biz.SysManage.Methods
                         i = 0;
                         sqlTextArr = new string[rowsCount];
                         aliasArr = new string[rowsCount];
+                        unitNameArr = new string[rowsCount];
                         unitSyscodeArr = new string[rowsCount];
-                        levelUnitsArr = new string[rowsCount];
 
                         //生成查询所有二级下的所有三级节点主管部门和财政部门Sql语句
                         foreach (DataRow row in tempDs.Tables[0].Rows)
                         {
                             aliasArr[i] = "table" + row["unitid"].ToString();
-                            unitSyscodeArr[i] = row["unitname"].ToString();
-                            levelUnitsArr[i] = row["unitsyscode"].ToString();
+                            unitNameArr[i] = row["unitname"].ToString();
+                            unitSyscodeArr[i] = row["unitsyscode"].ToString();
                             sqlTextArr[i] = string.Format(@"select unitid,unitname,left01 from sys_unit a
                                                         join ast_unit b on a.unitid = b.astunitid and b.enable = 1
                                                         where a.unitsyscode like'{0}%' and (b.left01 = '主管部门' or b.left01 = '财政部门')
@@ -889,32 +889,32 @@ namespace GarveVik.Biz.SysManage.Methods
                             if (tempDs.Tables.Count > 0)
                             {
                                 i = 0;
-                                errorMessage = string.Empty; errorMessage1 = string.Empty;
-                                gradeName = string.Empty;
-                                subordinateToWho = string.Empty;
+                                errorMessage = string.Empty; multipleMessage = string.Empty;
+                                unitNames = string.Empty;
+                                unitSyscodes = string.Empty;
 
-                                foreach (DataTable row in tempDs.Tables)
+                                foreach (DataTable table in tempDs.Tables)
                                 {
-                                    switch (row.Rows.Count)
+                                    switch (table.Rows.Count)
                                     {
                                         case 0:
-                                            errorMessage += unitSyscodeArr[i] + ",";
+                                            errorMessage += unitNameArr[i] + ",";
                                             break;
                                         case 1:
-                                            if (row.Rows[0]["left01"].ToString() != "主管部门")
+                                            if (table.Rows[0]["left01"].ToString() != "主管部门")
                                             {
-                                                gradeName += unitSyscodeArr[i] + ",";
-                                                subordinateToWho += levelUnitsArr[i] + ",";
+                                                unitNames += unitNameArr[i] + ",";
+                                                unitSyscodes += unitSyscodeArr[i] + ",";
                                             }                                            
                                             break;
                                         case 2:
-                                            if (row.Rows[0]["left01"].ToString() == row.Rows[1]["left01"].ToString())
+                                            if (table.Rows[0]["left01"].ToString() == table.Rows[1]["left01"].ToString())
                                             {
-                                                errorMessage1 = errorMessage1 + unitSyscodeArr[i] + ";<br>";
+                                                multipleMessage = multipleMessage + unitNameArr[i] + ";<br>";
                                             }
                                             break;
                                         default:
-                                            errorMessage1 = errorMessage1 + unitSyscodeArr[i] + ";<br>";
+                                            multipleMessage = multipleMessage + unitNameArr[i] + ";<br>";
                                             break;
                                     }
                                                                        
@@ -923,12 +923,12 @@ namespace GarveVik.Biz.SysManage.Methods
                                 }
 
                                 //判断第二级节点上面是否有主管部门没有设置
-                                if (!string.IsNullOrEmpty(subordinateToWho))
+                                if (!string.IsNullOrEmpty(unitSyscodes))
                                 {
                                     string[] levelUnit;
                                     string[] levelUnitName;
-                                    levelUnit = subordinateToWho.TrimEnd(',').Split(',');
-                                    levelUnitName = gradeName.TrimEnd(',').Split(',');
+                                    levelUnit = unitSyscodes.TrimEnd(',').Split(',');
+                                    levelUnitName = unitNames.TrimEnd(',').Split(',');
 
 
                                     if (levelUnit.Length > 0)
@@ -966,9 +966,9 @@ namespace GarveVik.Biz.SysManage.Methods
                                             if (tempDs.Tables.Count > 0)
                                             {
                                                 i = 0;
-                                                foreach (DataTable row in tempDs.Tables)
+                                                foreach (DataTable table in tempDs.Tables)
                                                 {
-                                                    if (row.Rows.Count > 0)
+                                                    if (table.Rows.Count > 0)
                                                     {
                                                         errorMessage = errorMessage + levelUnitName[i] + ";<br>";
                                                     }
@@ -976,12 +976,12 @@ namespace GarveVik.Biz.SysManage.Methods
                                                 }
 
                                                 //如果有错误的单位，抛出异常
-                                                if (!string.IsNullOrEmpty(errorMessage) || !string.IsNullOrEmpty(errorMessage1))
+                                                if (!string.IsNullOrEmpty(errorMessage) || !string.IsNullOrEmpty(multipleMessage))
                                                 {
                                                     if (!string.IsNullOrEmpty(errorMessage))
                                                         errorMessage = "第三级节点未设置主管部门有:<br>" + errorMessage;
-                                                    if (!string.IsNullOrEmpty(errorMessage1))
-                                                        errorMessage = errorMessage + "第三级节点设了多个主管部门有:<br>" + errorMessage1;
+                                                    if (!string.IsNullOrEmpty(multipleMessage))
+                                                        errorMessage = errorMessage + "第三级节点设了多个主管部门有:<br>" + multipleMessage;
                                                     throw new Exception("错误提示信息如下:<br>" + errorMessage);
                                                 }
                                                 return true;

@@ -22,15 +22,15 @@ namespace GarveVik.Biz.SysManage.Methods
         {
             IDbOperator dataOp = DataBaseVar.GetGlobalDbOperator();
             string strSql = string.Empty;
-            string UserPsw = string.Empty;
+            string AstPersonId = string.Empty;
             bool Result = false;
             if (userType == "0")
             {
                 strSql = string.Format(@"select astpersonid from ast_person a left join sys_person b
                                on a.astpersonid = b.personid
                                where a.left01 ='{0}' and b.unitid = {1} ", EscapeSql(userName), SqlInteger(UnitID));
-                UserPsw = dataOp.QueryScalar(strSql);
-                if (!string.IsNullOrEmpty(UserPsw))
+                AstPersonId = dataOp.QueryScalar(strSql);
+                if (!string.IsNullOrEmpty(AstPersonId))
                 {
                     Result = true;
                 }
@@ -597,22 +597,22 @@ namespace GarveVik.Biz.SysManage.Methods
                 {
                     DataRow dr = ds.Tables[0].Rows[0];
                     strSql = @"select ROLEID from Sys_RoleUserRelation WHERE userid='" + EscapeSql(dr["userid"].ToString()) + @"'";
-                    DataSet ds1 = dataOp.Read(strSql);
+                    DataSet dsIds = dataOp.Read(strSql);
 
-                    if (ds1 != null)
+                    if (dsIds != null)
                     {
-                        foreach (DataRow dr1 in ds1.Tables[0].Rows)
+                        foreach (DataRow drId in dsIds.Tables[0].Rows)
                         {
-                            UserRole += dr1["ROLEID"].ToString() + ",";
+                            UserRole += drId["ROLEID"].ToString() + ",";
                         }
                     }
                     strSql = @"select a.roleid from Sys_FlowFunctionRole a left join sys_funroleuserrelation b on a.roleid=b.roleid where b.userid='" + EscapeSql(dr["userid"].ToString()) + @"'";
-                    ds1 = dataOp.Read(strSql);
-                    if (ds1 != null)
+                    dsIds = dataOp.Read(strSql);
+                    if (dsIds != null)
                     {
-                        foreach (DataRow dr1 in ds1.Tables[0].Rows)
+                        foreach (DataRow drId in dsIds.Tables[0].Rows)
                         {
-                            UserPost += dr1["roleid"].ToString() + ",";
+                            UserPost += drId["roleid"].ToString() + ",";
                         }
                     }
                     UserPost = UserPost.TrimEnd(',');
